@@ -1,0 +1,12 @@
+namespace SpriteGame
+{
+    /// <summary>
+    /// Marker properties type for the goal entity.
+    /// </summary>
+    public class GoalNpcProperties : SpriteEngine.EntityProperties
+    {
+
+    }
+
+
+}

@@ -1,0 +1,11 @@
+namespace SpriteGame
+{
+    /// <summary>
+    /// Marker type giving the subtraction machine contraption overrides.
+    /// </summary>
+    public class SubtractionNpcOverrides : ContraptionNpcOverrides
+    {
+
+    }
+
+}
