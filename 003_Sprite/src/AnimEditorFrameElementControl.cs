@@ -1,5 +1,5 @@
 using LitJson;
-using SpriteTools;
+using SpriteToolsShared;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -456,7 +456,7 @@ namespace Sprite
             framePreview.ShowMetaDataForFrame = true;
             // The preview shows one metadata type at a time, as a single bit selected by the enum
             // value. For example, a type value of 3 gives the mask 8.
-            framePreview.ShowMetaDataTypes = 1u << (int)SpriteFrameDataType.CollisionWalls;
+            framePreview.ShowMetaDataTypes = 1u << (int)SpriteFrameDataType.Collision;
 
             // Outside tile-sheet mode, only the damage, hit-box and anchor editors are
             // initialized, and the collision tabs are dropped. In tile-sheet mode it is the
@@ -464,7 +464,7 @@ namespace Sprite
             // frame-change calls.
             if (!m_sprite_data.TileSheetMode)
             {
-                frameEditorControlDamage1.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.EdgeData3, FrameEditorTool.RectangleTool);
+                frameEditorControlDamage1.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.Damage1, FrameEditorTool.RectangleTool);
                 frameEditorControlDamage1.Left = 0;
                 frameEditorControlDamage1.Top = 0;
                 // The editors call back to redraw the preview after edits, and to request a frame
@@ -472,13 +472,13 @@ namespace Sprite
                 frameEditorControlDamage1.FrameDataChangedCB = RefreshPreview;
                 frameEditorControlDamage1.ChangeFrameFunc = ChangeFrame;
 
-                frameEditorControlDamage2.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.EdgeData4, FrameEditorTool.RectangleTool);
+                frameEditorControlDamage2.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.Damage2, FrameEditorTool.RectangleTool);
                 frameEditorControlDamage2.Left = 0;
                 frameEditorControlDamage2.Top = 0;
                 frameEditorControlDamage2.FrameDataChangedCB = RefreshPreview;
                 frameEditorControlDamage2.ChangeFrameFunc = ChangeFrame;
 
-                frameEditorControlHitBox.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.RelationalHitBox, FrameEditorTool.RectangleTool);
+                frameEditorControlHitBox.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.HitBox, FrameEditorTool.RectangleTool);
                 frameEditorControlHitBox.Left = 0;
                 frameEditorControlHitBox.Top = 0;
                 frameEditorControlHitBox.FrameDataChangedCB = RefreshPreview;
@@ -496,13 +496,13 @@ namespace Sprite
             }
             else
             {
-                frameEditorControlCollision.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.CollisionWalls, FrameEditorTool.RectangleTool);
+                frameEditorControlCollision.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.Collision, FrameEditorTool.RectangleTool);
                 frameEditorControlCollision.Left = 0;
                 frameEditorControlCollision.Top = 0;
                 frameEditorControlCollision.FrameDataChangedCB = RefreshPreview;
                 frameEditorControlCollision.ChangeFrameFunc = ChangeFrame;
 
-                frameEditorControlGroundCollision.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.CollisionFloor, FrameEditorTool.RectangleTool);
+                frameEditorControlGroundCollision.Init(m_frame_data, m_sprite_data, SpriteFrameDataType.GroundCollision, FrameEditorTool.RectangleTool);
                 frameEditorControlGroundCollision.Left = 0;
                 frameEditorControlGroundCollision.Top = 0;
                 frameEditorControlGroundCollision.FrameDataChangedCB = RefreshPreview;
@@ -577,11 +577,11 @@ namespace Sprite
             {
                 if (mirrorHorz.Checked)
                 {
-                    frame_meta_data.FrameFlags |= 0x1;
+                    frame_meta_data.FrameFlags |= (byte)SpriteFrameFlags.MirrorHorz;
                 }
-                else if ((frame_meta_data.FrameFlags & 0x1) != 0)
+                else if ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.MirrorHorz) != 0)
                 {
-                    frame_meta_data.FrameFlags ^= 0x1;
+                    frame_meta_data.FrameFlags ^= (byte)SpriteFrameFlags.MirrorHorz;
                 }
             }
         }
@@ -596,11 +596,11 @@ namespace Sprite
             {
                 if (mirrorVert.Checked)
                 {
-                    frame_meta_data.FrameFlags |= 0x2;
+                    frame_meta_data.FrameFlags |= (byte)SpriteFrameFlags.MirrorVert;
                 }
-                else if ((frame_meta_data.FrameFlags & 0x2) != 0)
+                else if ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.MirrorVert) != 0)
                 {
-                    frame_meta_data.FrameFlags ^= 0x2;
+                    frame_meta_data.FrameFlags ^= (byte)SpriteFrameFlags.MirrorVert;
                 }
             }
         }
@@ -615,11 +615,11 @@ namespace Sprite
             {
                 if (allowRotate.Checked)
                 {
-                    frame_meta_data.FrameFlags |= 0x4;
+                    frame_meta_data.FrameFlags |= (byte)SpriteFrameFlags.AllowRotate;
                 }
-                else if ((frame_meta_data.FrameFlags & 0x4) != 0)
+                else if ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.AllowRotate) != 0)
                 {
-                    frame_meta_data.FrameFlags ^= 0x4;
+                    frame_meta_data.FrameFlags ^= (byte)SpriteFrameFlags.AllowRotate;
                 }
             }
         }
@@ -869,9 +869,9 @@ namespace Sprite
                 SpriteFrameMetaData frame_meta_data;
                 if (m_sprite_data.SpriteSave.FrameMetaData.TryGetValue(m_frame_data.FrameHash, out frame_meta_data))
                 {
-                    mirrorHorz.Checked = ((frame_meta_data.FrameFlags & 0x1) != 0);
-                    mirrorVert.Checked = ((frame_meta_data.FrameFlags & 0x2) != 0);
-                    allowRotate.Checked = ((frame_meta_data.FrameFlags & 0x4) != 0);
+                    mirrorHorz.Checked = ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.MirrorHorz) != 0);
+                    mirrorVert.Checked = ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.MirrorVert) != 0);
+                    allowRotate.Checked = ((frame_meta_data.FrameFlags & (byte)SpriteFrameFlags.AllowRotate) != 0);
                 }
                 else
                 {

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using SpriteData;
+using Sprite;
 
 namespace Sprite
 {
 	public class SpriteDataContainer
 	{
-		private SpriteData.SpriteData m_sprite_data = new SpriteData.SpriteData();
+		private Sprite.SpriteData m_sprite_data = new Sprite.SpriteData();
 
-		public SpriteData.SpriteData SpriteSave
+		public Sprite.SpriteData SpriteSave
 		{
 			get { return m_sprite_data; }
 			set { m_sprite_data = value; }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.IO;
 using LitJson;
 using SpriteToolsShared;
-using SpriteData;
+using Sprite;
 using System.ComponentModel;
 
 namespace Sprite
@@ -251,12 +251,12 @@ namespace Sprite
                     // A fresh container is made before parsing so nothing from the previous file
                     // survives a partial load.
                     m_sprite_data = new SpriteDataContainer();
-                    m_sprite_data.SpriteSave = JsonMapper.ToObject<SpriteData.SpriteData>(sr);
+                    m_sprite_data.SpriteSave = JsonMapper.ToObject<Sprite.SpriteData>(sr);
 
                     // An empty file, such as one just created, can map to null. It is replaced
                     // with default data rather than treated as an error.
                     if (m_sprite_data.SpriteSave == null)
-                        m_sprite_data.SpriteSave = new SpriteData.SpriteData();
+                        m_sprite_data.SpriteSave = new Sprite.SpriteData();
 
                     // A move box with equal start and end is treated as unset. It is then filled
                     // from the first texture's tile size.

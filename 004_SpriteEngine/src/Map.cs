@@ -218,7 +218,7 @@ namespace SpriteEngine
             {
                 // Animated tiles get no vertex data or collision here. Their AnimIndex of -1 keeps
                 // them from drawing until the sheet's load callback fills it in.
-                if ((tiles[i].FrameFlags & (byte)TileFlag.Animated) != 0)
+                if ((tiles[i].FrameFlags & (byte)SpriteFrameFlags.Animated) != 0)
                 {
                     MapAnimatedTile tile;
                     tile.AnimFrame = 0;
@@ -319,7 +319,7 @@ namespace SpriteEngine
                         {
                             Sprite.SpriteFrameDataBoxList list = metadata.BoxLists[k];
 
-                            if (list.Type == Sprite.SpriteFrameDataType.kCollisionBox)
+                            if (list.Type == SpriteFrameDataType.Collision)
                             {
                                 for (int l = 0; l < list.Boxes.Count; l++)
                                 {

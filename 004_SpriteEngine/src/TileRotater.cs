@@ -17,7 +17,7 @@ namespace SpriteEngine
             // Rotate 90 first so that it is easier to use flip and flop instead of 
             // doing that and rotating that and flipping, flopping etc.
             // This way all the X stuff can come out as never changing (flip is flip.)
-            if ((flags & (byte)(TileFlag.Rotated90)) != 0)
+            if ((flags & (byte)(SpriteFrameFlags.AllowRotate)) != 0)
             {
                 TestBox box_tmp;
 
@@ -36,7 +36,7 @@ namespace SpriteEngine
             }
 
             // Now test the flip xor
-            if ((flags & (byte)(TileFlag.FlippedX)) != 0)
+            if ((flags & (byte)(SpriteFrameFlags.MirrorHorz)) != 0)
             {
                 int tmp = box.StartX;
                 box.StartX = frame_width - (box.EndX + 1);
@@ -44,7 +44,7 @@ namespace SpriteEngine
             }
 
             // Now flip or flop as needed.
-            if ((flags & (byte)(TileFlag.FlippedY)) != 0)
+            if ((flags & (byte)(SpriteFrameFlags.MirrorVert)) != 0)
             {
                 int tmp = box.StartY;
                 box.StartY = frame_height - (box.EndY + 1);
@@ -65,7 +65,7 @@ namespace SpriteEngine
             // Rotate 90 first so that it is easier to use flip and flop instead of 
             // doing that and rotating that and flipping, flopping etc.
             // This way all the X stuff can come out as never changing (flip is flip.)
-            if ((tile_flags & (byte)(TileFlag.Rotated90)) != 0)
+            if ((tile_flags & (byte)(SpriteFrameFlags.AllowRotate)) != 0)
             {
                 // Corners move one place clockwise: the top-right UV goes to top-left,
                 // bottom-right to top-right, bottom-left to bottom-right, and top-left to
@@ -94,7 +94,7 @@ namespace SpriteEngine
             }
 
             // Now test the flip xor
-            if ((tile_flags & (byte)(TileFlag.FlippedY)) != 0)
+            if ((tile_flags & (byte)(SpriteFrameFlags.MirrorVert)) != 0)
             {
                 // Swap top left and bottom left, top right and bottom right
                 float x_tmp, y_tmp;
@@ -118,7 +118,7 @@ namespace SpriteEngine
             }
 
             // Now flip or flop as needed.
-            if ((tile_flags & (byte)(TileFlag.FlippedX)) != 0)
+            if ((tile_flags & (byte)(SpriteFrameFlags.MirrorHorz)) != 0)
             {
                 // Swap top left and top right, bottom left and bottom right.
                 float x_tmp, y_tmp;

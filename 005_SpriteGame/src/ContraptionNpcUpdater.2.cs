@@ -14,9 +14,9 @@ namespace SpriteGame
         /// </summary>
         public static void AddEventSources(EntityState state)
         {
-            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber1, SpriteFrameDataType.ContraptionReceive1);
-            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber2, SpriteFrameDataType.ContraptionReceive2);
-            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber3, SpriteFrameDataType.ContraptionReceive3);
+            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber1, SpriteFrameDataType.HitBox);
+            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber2, SpriteFrameDataType.Damage1);
+            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanReceiveNumber3, SpriteFrameDataType.Damage2);
         }
 
         public static EntityState Initialize(

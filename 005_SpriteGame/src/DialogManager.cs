@@ -37,7 +37,7 @@ namespace SpriteGame
             Int32 font_height;
             // text_widths[j] is read as the cumulative width up to character j, so offset_x
             // subtracts the current line's start.
-            Int32[] text_widths = platform.GetTextDimensions(text, SpriteEngine.FontType.Normal, out font_height);
+            Int32[] text_widths = platform.GetTextDimensions(text, SpriteEngine.FontType.Dialog, out font_height);
 
             // Typing progress is reset only when the queue was empty, so appending never disturbs
             // a box being shown.

@@ -1,4 +1,4 @@
-using SpriteData;
+using Sprite;
 
 namespace SpriteGame
 {
@@ -14,5 +14,6 @@ namespace SpriteGame
         public static int CanReceiveNumber3 = "CanReceiveNumber3".GetHashCode();
         public static int CanBeSuckedIn = "CanBeSuckedIn".GetHashCode();
         public static int CanBeNegated = "CanBeNegated".GetHashCode();
+        public static int Pickup = "Pickup".GetHashCode();
     }
 }

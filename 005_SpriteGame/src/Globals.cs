@@ -1,5 +1,5 @@
 using SpriteEngine;
-using SpriteData;
+using Sprite;
 using System.Collections.Generic;
 
 

@@ -40,7 +40,7 @@ namespace SpriteGame
             int anchor_y = goal_state.YPos;
             goal_state.GetAnchorPosition("TextAnchor", ref anchor_x, ref anchor_y);
 
-            platform.DrawText(anchor_x - Globals.CameraX, anchor_y - Globals.CameraY - 7, 1.0f, 1.0f, 1.0f, 1.0f, "Numbers Left:", FontType.P040Font);
+            platform.DrawText(anchor_x - Globals.CameraX, anchor_y - Globals.CameraY - 7, 1.0f, 1.0f, 1.0f, 1.0f, "Numbers Left:", FontType.Goal);
             if (Globals.CurrentNumbersList != null)
             {
                 for (int i = 0; i < Globals.CurrentNumbersList.Count; i++)
@@ -53,14 +53,14 @@ namespace SpriteGame
             }
 
             //draw the solution numbers
-            platform.DrawText(anchor_x - Globals.CameraX + 72, anchor_y - Globals.CameraY + 20, 1.0f, 1.0f, 1.0f, 1.0f, "Goal:", FontType.P040Font);
+            platform.DrawText(anchor_x - Globals.CameraX + 72, anchor_y - Globals.CameraY + 20, 1.0f, 1.0f, 1.0f, 1.0f, "Goal:", FontType.Goal);
             if (Globals.SolutionList != null)
             {
                 // An empty goal list means the level is won once every number has been cleared, so
                 // a hint is shown in place of the number row.
                 if (Globals.SolutionList.Count == 0)
                 {
-                    platform.DrawText(anchor_x - Globals.CameraX + 120, anchor_y - Globals.CameraY + 20, 1.0f, 1.0f, 1.0f, 1.0f, "(Clear all numbers)", FontType.P040Font);
+                    platform.DrawText(anchor_x - Globals.CameraX + 120, anchor_y - Globals.CameraY + 20, 1.0f, 1.0f, 1.0f, 1.0f, "(Clear all numbers)", FontType.Goal);
                 }
 
                 for (int i = 0; i < Globals.SolutionList.Count; i++)

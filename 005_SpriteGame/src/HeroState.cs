@@ -1,6 +1,6 @@
 using LitJson;
 using SpriteEngine;
-using SpriteData;
+using Sprite;
 
 namespace SpriteGame
 {

@@ -1,7 +1,7 @@
 using System;
 using LitJson;
 using SpriteEngine;
-using SpriteData;
+using Sprite;
 
 namespace SpriteGame
 {
@@ -57,7 +57,7 @@ namespace SpriteGame
             }
 
             TestBox moveBox = new TestBox();
-            hero_state.GetMoveBox(ref moveBox);
+            hero_state.GetMoveBox(out moveBox);
 
             MoveUpdater.Move(hero_state, ref moveBox, out on_ground, gravity);
 
@@ -67,7 +67,7 @@ namespace SpriteGame
             int pos_y = moveBox.StartY + (moveBox.EndY - moveBox.StartY + 1) / 2;
 
             // Registers the hero as a receiver for pickup offers for the coming event pass.
-            EventSystem.AddEventReceiverFromMetaData(hero_state, GlobalEvents.CanBePickedUp, SpriteFrameDataType.HeroCanBePickedUp);
+            EventSystem.AddEventReceiverFromMetaData(hero_state, GlobalEvents.CanBePickedUp, SpriteFrameDataType.HitBox);
             hero_state.AboutToPickupEntity.DestroyReference();
 
             hero_state.NearReceiver1.DestroyReference();
@@ -533,7 +533,7 @@ namespace SpriteGame
         {
             HeroState hero_state = state as HeroState;
 
-            platform.SetShader(Shader.SolidColor);
+            platform.SetShader(Shader.DefaultAlpha);
             EntityManager.DefaultDrawEntity(state, platform);
         }
 

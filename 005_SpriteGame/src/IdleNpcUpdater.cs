@@ -47,9 +47,9 @@ namespace SpriteGame
             if (npc_state.EnableMovement)
             {
                 TestBox boundry;
-                GetMoveBox(out boundry);
+                npc_state.GetMoveBox(out boundry);
                 bool touched_ground;
-				MoveUpdater.Move(npc_state, ref boundry, out touched_ground);
+				MoveUpdater.Move(npc_state, ref boundry, out touched_ground, 39);
 			}
 
             Animation.FrameAdvance(entity_state, npc_state.Anim, true, true);

@@ -65,7 +65,7 @@ namespace SpriteGame
 				m_vertex_buffer_size = new_size;
 			}
 
-			platform.SetShader( Shader.ColorDecay );
+			platform.SetShader( Shader.Glow );
 			platform.BindVertexBuffer( m_vertex_buffer );
 			platform.BindTexture( asset.Texture );
 			platform.DrawBackground( camera_x, camera_y );

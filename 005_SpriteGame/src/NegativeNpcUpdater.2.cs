@@ -16,9 +16,9 @@ namespace SpriteGame
         {
 
             //gather events like character touched
-            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanBeNegated, SpriteFrameDataType.Bounds);
+            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanBeNegated, SpriteFrameDataType.HitBox);
 
-            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanBeSuckedIn, SpriteFrameDataType.Attack);
+            EventSystem.AddEventSourceFromMetaData(state, GlobalEvents.CanBeSuckedIn, SpriteFrameDataType.Damage1);
         }
 
         public static EntityState Initialize(EntityProperties props, EntityOverrides overrides, Platform platform)
@@ -54,7 +54,7 @@ namespace SpriteGame
             }
 
             TestBox move_box = new TestBox();
-            npc_state.GetMoveBox(ref move_box);
+            npc_state.GetMoveBox(out move_box);
 
             bool on_ground;
             // Gravity is 39/128 of a pixel per frame, added to the Y velocity each frame.

@@ -52,7 +52,7 @@ namespace SpriteGame
 
             EntityState updateParentState = number_state.UpdateParent.GetEntityState();
             TestBox boundary = new TestBox();
-            number_state.GetMoveBox(ref boundary);
+            number_state.GetMoveBox(out boundary);
             // While carried, the creature only follows the holder's anchor and skips its own
             // physics and events.
             if ( updateParentState != null )
@@ -84,7 +84,7 @@ namespace SpriteGame
 				}
 				
 				bool touched_ground;
-				MoveUpdater.Move( number_state, ref boundary, out touched_ground );
+				MoveUpdater.Move( number_state, ref boundary, out touched_ground, 39 );
 
 				EventSystem.AddEventSource( number_state, (int)GlobalEvents.CanBePickedUp, ref boundary );
 				

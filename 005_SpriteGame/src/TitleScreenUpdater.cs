@@ -33,7 +33,7 @@ namespace SpriteGame
 
         public static void Draw(SpriteEngine.EntityState state, SpriteEngine.EntityProperties props, SpriteEngine.Platform platform)
         {
-            platform.SetShader(SpriteEngine.Shader.Color);
+            platform.SetShader(SpriteEngine.Shader.DefaultAlpha);
             SpriteEngine.EntityManager.DefaultDrawEntity(state, platform);
 
             int x = state.XPos;
@@ -45,9 +45,9 @@ namespace SpriteGame
 
             // Text is drawn at the "TextAnchor" point in screen space, raised 7 pixels, in opaque
             // white.
-            platform.DrawText(x - Globals.CameraX, y - Globals.CameraY - 7, 1.0f, 1.0f, 1.0f, 1.0f, "Press Any Button To Start", SpriteEngine.FontType.Bold);
+            platform.DrawText(x - Globals.CameraX, y - Globals.CameraY - 7, 1.0f, 1.0f, 1.0f, 1.0f, "Press Any Button To Start", SpriteEngine.FontType.Goal);
 
-            platform.SetShader(SpriteEngine.Shader.Color);
+            platform.SetShader(SpriteEngine.Shader.DefaultAlpha);
         }
     }
 }

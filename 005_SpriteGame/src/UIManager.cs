@@ -113,13 +113,13 @@ namespace SpriteGame
 			}
 
 
-			platform.SetShader( Shader.ColorDecay );
+			platform.SetShader( Shader.Glow );
 			platform.SetShaderColor( 1.0f, 1.0f, 1.0f, 1.0f );
 
 			MapProperties map_props = Globals.GetMapProperties();
 			if( map_props != null )
 			{
-				platform.DrawText( 20, 50, 1.0f, 1.0f, 1.0f, 1.0f, map_props.PuzzleNumberDescription, FontType.Normal );
+				platform.DrawText( 20, 50, 1.0f, 1.0f, 1.0f, 1.0f, map_props.PuzzleNumberDescription, FontType.Dialog );
 			}
 
 			// ui buttons
@@ -190,32 +190,32 @@ namespace SpriteGame
 					switch ( m_button_actions[(int)b] )
 					{
 						case ButtonAction.Pickup:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Pickup", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Pickup", FontType.Dialog );
 							break;
 						case ButtonAction.Drop:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Drop", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Drop", FontType.Dialog );
 							break;
 						case ButtonAction.Remove:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Remove", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Remove", FontType.Dialog );
 							break;
 						case ButtonAction.Insert:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Insert", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Insert", FontType.Dialog );
 							break;
 						case ButtonAction.SquareRoot:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "SqareRoot", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "SqareRoot", FontType.Dialog );
 							break;
 						case ButtonAction.Add:
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Add", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, text_alpha, "Add", FontType.Dialog );
 							break;
 						case ButtonAction.Reset:
 							// Reset ignores the value dimming and always draws at full alpha.
-							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, 1.0f, "Go Back", FontType.Normal );
-							platform.DrawText( tx, ty + 12, 1.0f, 1.0f, 1.0f, 1.0f, "One Step", FontType.Normal );
+							platform.DrawText( tx, ty, 1.0f, 1.0f, 1.0f, 1.0f, "Go Back", FontType.Dialog );
+							platform.DrawText( tx, ty + 12, 1.0f, 1.0f, 1.0f, 1.0f, "One Step", FontType.Dialog );
 							break;
 					}
 					// Restore the shader after text drawing, because DrawNumber relies on
-					// ColorDecay.
-					platform.SetShader( Shader.ColorDecay );
+					// the Glow shader.
+					platform.SetShader( Shader.Glow );
 					platform.SetShaderColor( 1.0f, 1.0f, 1.0f, 1.0f );
 					// draw the value of each button next to it
 					if( value != 0 )
@@ -225,7 +225,7 @@ namespace SpriteGame
 						if( value >= 10 )
 						{
 							DrawNumber( platform, draw_x + 70, draw_y + 20, value / 10 );
-							platform.DrawText( draw_x - camera_x + 92, draw_y - camera_y + 20, 1.0f, 1.0f, 1.0f, 1.0f, "+", FontType.Normal );
+							platform.DrawText( draw_x - camera_x + 92, draw_y - camera_y + 20, 1.0f, 1.0f, 1.0f, 1.0f, "+", FontType.Dialog );
 							DrawNumber( platform, draw_x + 100, draw_y + 20, value % 10 );
 						}
 						else
@@ -267,7 +267,7 @@ namespace SpriteGame
 						
 						if ( display.Name.Length > 0 )
 						{
-							platform.DrawText( text_start_x - 5, text_start_y, 1.0f, 1.0f, 1.0f, 1.0f, display.Name, FontType.Normal );
+							platform.DrawText( text_start_x - 5, text_start_y, 1.0f, 1.0f, 1.0f, 1.0f, display.Name, FontType.Dialog );
 							text_start_y += display.LineHeight;
 						}
 
@@ -280,13 +280,13 @@ namespace SpriteGame
 							// the first line plus 3 characters.
 							if ( line_pos + len < display.DisplayPos )
 							{
-								platform.DrawText( text_start_x, text_start_y + ( i * display.LineHeight ), 1.0f, 1.0f, 1.0f, 1.0f, display.Lines[i], FontType.Normal );
+								platform.DrawText( text_start_x, text_start_y + ( i * display.LineHeight ), 1.0f, 1.0f, 1.0f, 1.0f, display.Lines[i], FontType.Dialog );
 							}
 							else
 							{
 								int render_len = display.DisplayPos - line_pos;
 								string render_text = display.Lines[i].Substring( 0, render_len );
-								platform.DrawText( text_start_x, text_start_y + ( i * display.LineHeight ), 1.0f, 1.0f, 1.0f, 1.0f, render_text, FontType.Normal );
+								platform.DrawText( text_start_x, text_start_y + ( i * display.LineHeight ), 1.0f, 1.0f, 1.0f, 1.0f, render_text, FontType.Dialog );
 								break;
 							}
 							line_pos += len;
@@ -305,7 +305,7 @@ namespace SpriteGame
 			// A fully transparent fade is skipped entirely.
 			if( m_fade_value > 0.0f )
 			{
-				platform.SetShader( Shader.Color );
+				platform.SetShader( Shader.Quad );
 				platform.SetShaderColor( 0.0f, 0.0f, 0.0f, m_fade_value );
 
 				// A 10000-pixel quad covers any screen resolution without needing the real size.

@@ -38,7 +38,7 @@ namespace SpriteGame
 
 
             TestBox moveBox = new TestBox();
-            state.GetMoveBox(ref moveBox);
+            state.GetMoveBox(out moveBox);
 
             bool on_ground = false;
             // Zero blocks use a fixed gravity of 27 instead of a property value.
@@ -58,7 +58,7 @@ namespace SpriteGame
 
         public static void Draw(EntityState state, EntityProperties props, Platform platform)
         {
-            platform.SetShader(Shader.SolidColor);
+            platform.SetShader(Shader.DefaultAlpha);
             ZeroNpcState zero_state = state as ZeroNpcState;
 
             // The fade runs in Draw, so its speed follows the draw rate rather than Update.

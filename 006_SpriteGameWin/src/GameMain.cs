@@ -50,7 +50,7 @@ namespace SpriteGameWin
 
             //Resolution test
 
-            Resolution.FindBestResolution( platform, ref squared_res_info );
+            Resolution.FindBestResolution( platform, out squared_res_info );
 
             // The stretched resolution starts as a copy of the best square one and is then
             // adjusted in place, so both share the same base values.

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms.Design;
 
 using SpriteEngine;
-using SpriteData;
+using Sprite;
 using SpriteVector2 = Microsoft.Xna.Framework.Vector2;
 using SpriteVector3 = Microsoft.Xna.Framework.Vector3;
 using SpriteVector4 = Microsoft.Xna.Framework.Vector4;
@@ -1296,7 +1296,7 @@ namespace SpriteMapEditor
                 return;
             }
 
-            m_platform.SetShader(Shader.SOLID);
+            m_platform.SetShader(Shader.Line);
 
             if (m_is_selecting)
             {
@@ -1364,7 +1364,7 @@ namespace SpriteMapEditor
                 int height = 0;
                 if (GetTileExtents(tile.TileHash, tile.TileFlags, tile.AnimFrame, out width, out height))
                 {
-                    m_platform.SetShader(Shader.SOLID);
+                    m_platform.SetShader(Shader.Line);
                     m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
                     m_platform.DrawRectangle(tile.X, tile.Y,
                         tile.X + width, tile.Y + height,
@@ -1374,7 +1374,7 @@ namespace SpriteMapEditor
             if (m_highlighted_entity != -1 && m_cur_entity_layer != -1 && !m_is_selecting)
             {
                 MapBuilderEntity entity = m_entity_layers[m_cur_entity_layer].Entities[m_highlighted_entity];
-                m_platform.SetShader(Shader.SOLID);
+                m_platform.SetShader(Shader.Line);
                 m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
                 if (entity.EntityOverrides != null)
                 {
@@ -1443,7 +1443,7 @@ namespace SpriteMapEditor
             // Key layout: sheet hash in the upper 32 bits, animation-name hash in the lower 32.
             // TILE_ANIM is added to the flags so tile lookups take the animation path.
             m_cur_tile_hash = sheet_id << 32 | anim_hash;
-            m_cur_tile_flags = (byte)(flags | (byte)MapDataTileFlags.TILE_ANIM);
+            m_cur_tile_flags = (byte)(flags | (byte)SpriteFrameFlags.Animated);
 
             int asset_id = SpriteHash.FileNameHash(tile_sheet_asset_path);
             m_cur_tile_sheet_asset_id = asset_id;
@@ -1487,7 +1487,7 @@ namespace SpriteMapEditor
             tile.TileSheetAssetId = m_cur_tile_sheet_asset_id;
             // Animated tiles start at the frame and delay the global clock gives, so new copies
             // match tiles already placed.
-            if((tile.TileFlags & (byte)MapDataTileFlags.TILE_ANIM) != 0)
+            if((tile.TileFlags & (byte)SpriteFrameFlags.Animated) != 0)
             {
                 tile.AnimFrame = GetAnimFrame(tile.TileHash, out tile.AnimDelay);
             }
@@ -1661,7 +1661,7 @@ namespace SpriteMapEditor
                 int tile_count = tile_layer.Tiles.Count;
                 for (int jj = 0; jj < tile_count; jj++)
                 {
-                    if((tile_layer.Tiles[jj].TileFlags & (byte)MapDataTileFlags.TILE_ANIM) != 0)
+                    if((tile_layer.Tiles[jj].TileFlags & (byte)SpriteFrameFlags.Animated) != 0)
                     {
                         MapBuilderTile tile = tile_layer.Tiles[jj];
                         tile.AnimDelay += 1;
@@ -1693,7 +1693,7 @@ namespace SpriteMapEditor
                 }
             }
 
-            if(m_cur_tile_layer != -1 && m_cur_tile_hash != 0 && (m_cur_tile_flags & (byte)MapDataTileFlags.TILE_ANIM) != 0)
+            if(m_cur_tile_layer != -1 && m_cur_tile_hash != 0 && (m_cur_tile_flags & (byte)SpriteFrameFlags.Animated) != 0)
             {
                 MapBuilderTileSheetAnim tile_anim;
                 if (m_anim_lookup.TryGetValue(m_cur_tile_hash, out tile_anim))
@@ -1726,7 +1726,7 @@ namespace SpriteMapEditor
         {
             tile_width = 0;
             tile_height = 0;
-            if ((tile_flags & (byte)MapDataTileFlags.TILE_ANIM) != 0)
+            if ((tile_flags & (byte)SpriteFrameFlags.Animated) != 0)
             {
                 MapBuilderTileSheetAnim tile_anim;
                 if (m_anim_lookup.TryGetValue(tile_hash, out tile_anim))
@@ -1738,7 +1738,7 @@ namespace SpriteMapEditor
 
                     // XOR removes TILE_ANIM, which is known to be set on this path. The recursion
                     // therefore takes the static branch with the remaining flags.
-                    GetTileExtents(tile_anim.FrameHashes[anim_frame], (byte)(tile_flags ^ (byte)MapDataTileFlags.TILE_ANIM), 0, out tile_width, out tile_height);
+                    GetTileExtents(tile_anim.FrameHashes[anim_frame], (byte)(tile_flags ^ (byte)SpriteFrameFlags.Animated), 0, out tile_width, out tile_height);
                     return true;
                 }
             }
@@ -1747,7 +1747,7 @@ namespace SpriteMapEditor
                 MapBuilderTileSheetTileData tile_data;
                 if (m_tile_lookup.TryGetValue(tile_hash, out tile_data))
                 {
-                    if((tile_flags & (byte)MapDataTileFlags.TILE_ROTATE) != 0)
+                    if((tile_flags & (byte)SpriteFrameFlags.AllowRotate) != 0)
                     {
                         tile_width = tile_data.TileHeight;
                         tile_height = tile_data.TileWidth;
@@ -1770,7 +1770,7 @@ namespace SpriteMapEditor
         /// </summary>
         public void DrawTile(long tile_hash, byte tile_flags, int x, int y, int anim_frame)
         {
-            if ((tile_flags & (byte)MapDataTileFlags.TILE_ANIM) != 0)
+            if ((tile_flags & (byte)SpriteFrameFlags.Animated) != 0)
             {
                 MapBuilderTileSheetAnim tile_anim;
                 if(m_anim_lookup.TryGetValue(tile_hash, out tile_anim))
@@ -1780,7 +1780,7 @@ namespace SpriteMapEditor
                         return;
                     }
 
-                    DrawTile(tile_anim.FrameHashes[anim_frame], (byte)(tile_flags ^ (byte)MapDataTileFlags.TILE_ANIM), x, y, 0);
+                    DrawTile(tile_anim.FrameHashes[anim_frame], (byte)(tile_flags ^ (byte)SpriteFrameFlags.Animated), x, y, 0);
                 }
             }
             else
@@ -1815,7 +1815,7 @@ namespace SpriteMapEditor
         /// </summary>
         public void DrawTileLayer(MapBuilderTileLayer tile_layer)
         {
-            m_platform.SetShader(Shader.TEXTURE);
+            m_platform.SetShader(Shader.DefaultAlpha);
             m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
 
             foreach (MapBuilderTile tile in tile_layer.Tiles)
@@ -1827,7 +1827,7 @@ namespace SpriteMapEditor
             {
                 if (m_mouse_over)
                 {
-                    m_platform.SetShader(Shader.TEXTURE);
+                    m_platform.SetShader(Shader.DefaultAlpha);
                     m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 0.8f);
 
                     long tile_hash = m_cur_tile_hash;
@@ -1988,7 +1988,7 @@ namespace SpriteMapEditor
             int tile_height = 0;
             int texture_width = 0;
             int texture_height = 0;
-            tile_sheet.GetTileInformationForTexture(local_texture_index, ref tile_width, ref tile_height, ref texture_width, ref texture_height);
+            tile_sheet.GetTileInformationForTexture(local_texture_index, out tile_width, out tile_height, out texture_width, out texture_height);
 
             // Cells are whole tiles, with at least one in each direction. A 100-pixel-wide texture
             // with 32-pixel tiles gives 3 columns, and the last 4 pixels are not used.
@@ -2354,7 +2354,7 @@ namespace SpriteMapEditor
 
         public void DrawEntityLayer(MapBuilderEntityLayer entity_layer)
         {
-            m_platform.SetShader(Shader.TEXTURE);
+            m_platform.SetShader(Shader.DefaultAlpha);
             m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
 
             int entity_count = entity_layer.Entities.Count;
@@ -2624,12 +2624,12 @@ namespace SpriteMapEditor
 
             if (m_cur_image_layer != -1 && image_layer == m_image_layers[m_cur_image_layer] && m_mouse_over)
             {
-                m_platform.SetShader(Shader.TEXTURE);
+                m_platform.SetShader(Shader.DefaultAlpha);
                 m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 0.9f);
             }
             else
             {
-                m_platform.SetShader(Shader.NORMAL);
+                m_platform.SetShader(Shader.Default);
             }
 
             int offset_x = image_layer.OffsetX;
@@ -2655,7 +2655,7 @@ namespace SpriteMapEditor
                 m_placement_x = image_layer.HorzParalax == 0 ? m_mouse_x - camera_center_x : (((m_mouse_x - (camera_center_x + camera_center_x * 10 / horz_paralax)) * horz_paralax) + texture_width / 2 * 10) / (horz_paralax - 10);
                 m_placement_y = image_layer.VertParalax == 0 ? m_mouse_y - camera_center_y : (((m_mouse_y - (camera_center_y + camera_center_y * 10 / vert_paralax)) * vert_paralax) + texture_height / 2 * 10) / (vert_paralax - 10);
 
-                m_platform.SetShader(Shader.TEXTURE);
+                m_platform.SetShader(Shader.DefaultAlpha);
                 m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 0.7f);
                 DrawImageLayer(image_layer, res_width, res_height, camera_x, camera_y, m_placement_x, m_placement_y, info_index);
             }
@@ -2668,7 +2668,7 @@ namespace SpriteMapEditor
         /// </summary>
         public void DrawImageLayer(MapBuilderImageLayer image_layer, int res_width, int res_height, int camera_x, int camera_y, int offset_x, int offset_y, int info_index)
         {
-            m_platform.SetShader(Shader.TEXTURE);
+            m_platform.SetShader(Shader.DefaultAlpha);
             m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
 
             if (info_index == -1)

@@ -8,10 +8,9 @@ using Microsoft.Xna.Framework.Graphics;
 using SpritePlatformWin;
 using SpriteEngine;
 using SpriteGame;
-using SpriteData;
+using Sprite;
 using LitJson;
 
-using Graphics = SpriteEngine.Graphics;
 
 namespace SpriteMapEditor
 {
@@ -354,13 +353,13 @@ namespace SpriteMapEditor
                 }
                 else
                 {
-                    m_platform.SetShader(Shader.TextureNormal);
+                    m_platform.SetShader(Shader.Default);
                     m_map_builder.Draw(width, height, screen_x, screen_y);
 
                     // The grid is drawn only when zoomed.
                     if (Magnification != 1)
                     {
-                        m_platform.SetShader(Shader.LineDrawing);
+                        m_platform.SetShader(Shader.Line);
                         m_platform.SetShaderColor(1.0f, 0, 0, 0);
                         // The grid starts one 16-pixel cell before the aligned view origin and
                         // extends 32 pixels further, so partial cells at both edges are covered.

@@ -66,7 +66,7 @@ namespace SpritePlatformWin
 				DefaultShader		= content_manager.Load<Effect>( shader_content_path + "DefaultShader" );
 				CompositeShader 	= content_manager.Load<Effect>( shader_content_path + "CompositeShader" );
 				CurrentShader 		= DefaultShader;
-				CurrentShaderType	= Shader.Opaque;
+				CurrentShaderType	= Shader.Default;
 				CurrentShaderPass	= 0;
 			}
 			catch( Exception e ) 
@@ -430,21 +430,21 @@ namespace SpritePlatformWin
 		{
 			switch( shader )
 			{
-				case Shader.Opaque:
+				case Shader.Default:
 				{
 					GraphicsDevice.BlendState	= BlendState.Opaque;
 					CurrentShader				= DefaultShader;
 					CurrentShaderPass			= 0;
 					break;
 				}
-				case Shader.ColourModulate:
+				case Shader.DefaultAlpha:
 				{
 					GraphicsDevice.BlendState	= BlendState.NonPremultiplied;
 					CurrentShader				= DefaultShader;
 					CurrentShaderPass			= 1;
 					break;
 				}
-				case Shader.Flip:
+				case Shader.Background:
 				{
 					GraphicsDevice.BlendState	= BlendState.Opaque;
 					CurrentShader 				= DefaultShader;
@@ -461,7 +461,7 @@ namespace SpritePlatformWin
 					break;
 				}
 				case Shader.Line:
-				case Shader.Box:
+				case Shader.Quad:
 				{
 					// Line and box drawing rely on LineVertexBuffer staying bound. Binding another
 					// buffer between SetShader and DrawLine or DrawQuad changes what is drawn.
@@ -472,7 +472,7 @@ namespace SpritePlatformWin
 					CurrentShaderPass			= 0;
 					break;
 				}
-			    case Shader.FadeToBlack:
+			    case Shader.Glow:
 			    {
 			        GraphicsDevice.BlendState   = BlendState.NonPremultiplied;
 			        CurrentShader               = DefaultShader;
@@ -489,14 +489,14 @@ namespace SpritePlatformWin
 			// nothing.
 			switch( CurrentShaderType )
 			{
-				case Shader.ColourModulate:
-				case Shader.FadeToBlack:
+				case Shader.DefaultAlpha:
+				case Shader.Glow:
 				{
 					CurrentShader.Parameters["SpriteColor"].SetValue( new Vector4( r, g, b, alpha ) );
 					break;
 				}
 				case Shader.Line:
-				case Shader.Box:
+				case Shader.Quad:
 				{
 					CurrentShader.Parameters["LineColor"].SetValue( new Vector4( r, g, b, alpha ) );
 					break;

@@ -205,12 +205,12 @@ namespace SpriteToolsShared
                     float scaleX = 1, scaleY = 1, rotate = 0;
 
                     // rotation - need to translate first
-                    if ( ( data.FrameFlags & (int)SpriteFlags.ROTATE_90_CCW ) != 0 )
+                    if ( ( data.FrameFlags & (int)SpriteFrameFlags.AllowRotate ) != 0 )
                     {
                         rotate = -90;
                     }
 
-                    if ( ( data.FrameFlags & (int)SpriteFlags.FLIP_HORIZONTAL ) != 0 )
+                    if ( ( data.FrameFlags & (int)SpriteFrameFlags.MirrorHorz ) != 0 )
                     {
                         scaleX = -1;
                         // Scaling by -1 mirrors about the origin, so the start point moves to the
@@ -218,7 +218,7 @@ namespace SpriteToolsShared
                         x2 += data.FrameWidth;
                     }
 
-                    if ( ( data.FrameFlags & (int)SpriteFlags.FLIP_VERTICAL ) != 0 )
+                    if ( ( data.FrameFlags & (int)SpriteFrameFlags.MirrorVert ) != 0 )
                     {
                         scaleY = -1;
                         y2 += data.FrameHeight;
@@ -547,21 +547,21 @@ namespace SpriteToolsShared
                                 for(byte render_flags = 0; render_flags < 8; render_flags++ )
                                 {
                                     bool flip_x = (
-                                        ( render_flags & (int)SpriteFlags.FLIP_HORIZONTAL ) == 0 ||
-                                        ( render_flags & (int)SpriteFlags.FLIP_HORIZONTAL ) == ( meta_data.FrameFlags & (int)SpriteFlags.FLIP_HORIZONTAL )
+                                        ( render_flags & (int)SpriteFrameFlags.MirrorHorz ) == 0 ||
+                                        ( render_flags & (int)SpriteFrameFlags.MirrorHorz ) == ( meta_data.FrameFlags & (int)SpriteFrameFlags.MirrorHorz )
                                     );
                                     bool flip_y = (
-                                        ( render_flags & (int)SpriteFlags.FLIP_VERTICAL ) == 0 ||
-                                        ( render_flags & (int)SpriteFlags.FLIP_VERTICAL ) == ( meta_data.FrameFlags & (int)SpriteFlags.FLIP_VERTICAL )
+                                        ( render_flags & (int)SpriteFrameFlags.MirrorVert ) == 0 ||
+                                        ( render_flags & (int)SpriteFrameFlags.MirrorVert ) == ( meta_data.FrameFlags & (int)SpriteFrameFlags.MirrorVert )
                                     );
                                     bool ctcw90 = (
-                                        ( render_flags & (int)SpriteFlags.ROTATE_90_CCW ) == 0 ||
-                                        ( render_flags & (int)SpriteFlags.ROTATE_90_CCW ) == ( meta_data.FrameFlags & (int)SpriteFlags.ROTATE_90_CCW )
+                                        ( render_flags & (int)SpriteFrameFlags.AllowRotate ) == 0 ||
+                                        ( render_flags & (int)SpriteFrameFlags.AllowRotate ) == ( meta_data.FrameFlags & (int)SpriteFrameFlags.AllowRotate )
                                     );
                                     if( flip_x && flip_y && ctcw90 )
                                     {
                                         FrameData frame = base_frame;
-                                        if( ( render_flags & (int)SpriteFlags.ROTATE_90_CCW ) != 0 )
+                                        if( ( render_flags & (int)SpriteFrameFlags.AllowRotate ) != 0 )
                                         {
                                             // A 90 degree variant swaps its displayed size; the
                                             // source tile size stays the same.
