@@ -63,6 +63,7 @@ namespace SpriteEngine
                 return;
             }
 
+            EntityManager.EntityReferences.DestroyReference(m_reference_index);
             m_valid = false;
         }
 

@@ -233,8 +233,9 @@ namespace SpriteEngine
             // loaded for the lookup to succeed.
             int prop_index = AssetManager.EntityAssets.FindAsset(Sprite.SpriteHash.FileNameHash(ent_key));
 
-            // Created at position 0, 0 on layer 0; the saved properties then overwrite its state.
-            EntityState state = EntityManager.CreateEntity(prop_index, 0, 0, 0, null, platform);
+            // Created at position 0, 0 on layer 0 with its updater's default overrides; the saved
+            // properties then overwrite its state.
+            EntityState state = EntityManager.CreateEntity(prop_index, 0, 0, 0, EntityManager.GetDefaultOverridesForUpdater(AssetManager.EntityAssets[prop_index].Props, 0, 0), platform);
 
             // read all properties
             // read all string path/strings

@@ -78,11 +78,10 @@ namespace SpriteEngine
 			}
 			int bucket_start_x = start_x / 1024;
 			int bucket_start_y = start_y / 1024;
-			// End uses start plus width, one past the last pixel, so a box ending exactly at a
-			// 1023 boundary also lands in the next bucket. Partly-outside boxes are clamped
-			// nowhere, so callers must keep grid coordinates within bounds.
-			int bucket_end_x = (start_x + box_width) / 1024;
-			int bucket_end_y = (start_y + box_height) / 1024;
+			// End uses the last pixel, kept inside the grid, so a box on the right or bottom edge
+			// stays in the last bucket of its row or column.
+			int bucket_end_x = System.Math.Min((start_x + box_width - 1) / 1024, WidthInBuckets - 1);
+			int bucket_end_y = System.Math.Min((start_y + box_height - 1) / 1024, HeightInBuckets - 1);
 			int	bucket_index = (bucket_start_x + bucket_start_y * WidthInBuckets) + 4; // 4 offset for edge buckets
 			// Steps from the end of one bucket row back to the start column of the next row.
 			int bucket_jump = WidthInBuckets - (bucket_end_x - bucket_start_x + 1);
@@ -135,8 +134,8 @@ namespace SpriteEngine
 			}
 			int bucket_start_x = start_x / 1024;
 			int bucket_start_y = start_y / 1024;
-			int bucket_end_x = (start_x + box_width) / 1024;
-			int bucket_end_y = (start_y + box_height) / 1024;
+			int bucket_end_x = System.Math.Min((start_x + box_width - 1) / 1024, WidthInBuckets - 1);
+			int bucket_end_y = System.Math.Min((start_y + box_height - 1) / 1024, HeightInBuckets - 1);
 			int bucket_index = (bucket_start_x + bucket_start_y * WidthInBuckets) + 4; // 4 offset for edge buckets
 			int bucket_jump = WidthInBuckets - (bucket_end_x - bucket_start_x + 1);
 			for (int y = bucket_start_y; y <= bucket_end_y; ++y, bucket_index += bucket_jump)

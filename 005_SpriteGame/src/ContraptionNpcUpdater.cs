@@ -45,7 +45,7 @@ namespace SpriteGame
             IdleNpcState idle = o as IdleNpcState;
             if (idle != null)
             {
-                // A '~' marks inline dialog as "portrait~name~text"; without one the string is
+                // A '~' marks inline dialog as "text~portrait~name"; without one the string is
                 // taken as a dialog asset path.
                 if (idle.Dialog.Length > 0)
                 {
@@ -54,8 +54,7 @@ namespace SpriteGame
                     {
                         string[] lines = idle.Dialog.Split('~');
                         DialogManager.Clear();
-                        // Split order is portrait, name, text, so index 2 is the text and index 0
-                        // the portrait file.
+                        // Split order is text, portrait, name, as IdleNpcUpdater packs it.
                         DialogManager.AddDialog(platform, lines[2], lines[1], lines[0]);
                     }
                     else

@@ -170,8 +170,8 @@ namespace SpriteGame
 
                 }
 
-                //login other gameplay loop stuff
-                if (props != null)
+                //login other gameplay loop stuff; a cutscene such as the title screen is left by its own updater
+                if (props != null && !CutsceneManager.CutsceneActive)
                 {
                     List<int> numbers_list = props.Numbers;
 

@@ -257,6 +257,17 @@ namespace SpriteGame
                             pickup_number_state.AttachedAnchor = "Nose";
                         }
                     }
+                    else
+                    {
+                        // With no number in reach, the press talks to a nearby NPC; the press is
+                        // used up so the new dialog starts typing instead of showing whole.
+                        object interact = InteractManager.FindInteract(hero_state.XPos, hero_state.YPos);
+                        if (interact != null)
+                        {
+                            InteractManager.InteractWithObject(platform, interact);
+                            Input.PickupPressed = false;
+                        }
+                    }
                 }
                 else if (Input.DropPressed)
                 {

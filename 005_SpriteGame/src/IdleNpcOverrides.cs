@@ -6,7 +6,7 @@ namespace SpriteGame
     public class IdleNpcOverrides : SpriteEngine.EntityOverrides
     {
         /// <summary>
-        /// Either inline "portrait~name~text" or an asset path, as read by InteractManager.
+        /// Inline dialog text; IdleNpcUpdater packs it as "text~portrait~name" for InteractManager.
         /// </summary>
         public string Dialog { get; set; }
 

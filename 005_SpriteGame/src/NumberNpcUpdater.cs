@@ -33,7 +33,7 @@ namespace SpriteGame
             new_state.InitialFrameDelay = 75;
             new_state.DelayFrames = 0;
 
-            if ( number_overrides != null && new_state.DirectionFacing != 0 )
+            if ( number_overrides != null && number_overrides.InitialDirection != 0 )
             {
                 new_state.DirectionFacing = number_overrides.InitialDirection;
             }

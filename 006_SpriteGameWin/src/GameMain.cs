@@ -115,6 +115,10 @@ namespace SpriteGameWin
 				// platform.
 				platform.ClearColor = Color.CornflowerBlue;
 
+				//Init game: registers the updaters before any entity asset loads
+
+				SpriteGame.GameMain.Init( platform );
+
 				//Load entities
 
 				AssetLoader.LoadAsset( platform, "Entities\\Hero.entity" );
@@ -122,10 +126,6 @@ namespace SpriteGameWin
 				//Load map
 
 				AssetLoader.LoadAsset( platform, default_map );
-
-				//Finish init game
-
-				SpriteGame.GameMain.Init( platform );
 			}
 			catch( Exception exception )
 			{
@@ -241,10 +241,11 @@ namespace SpriteGameWin
 
                     const double tick = 0.016666666666;
                     // The reference can come back null once the hero entity is gone, so the hero
-                    // is looked up by name and respawned only if none exists.
+                    // is looked up by name and respawned only if none exists, once a map is there
+                    // to hold its spawner.
                     EntityState player_state = hero_reference.GetEntityState();
 
-					if( player_state == null )
+					if( player_state == null && MapManager.LoadedMaps.Count > 0 )
 					{
 						player_state = EntityManager.FindEntity( "Hero" );
 
@@ -286,6 +287,10 @@ namespace SpriteGameWin
 					// slightly off the exact screen centre.
 					camera_x = player_state.XPos - Resolution.ScreenResWidth / 2 + 10;
 					camera_y = player_state.YPos - Resolution.ScreenResHeight / 2 + 30;
+
+					// Sounds pan and fade by their distance from the hero.
+					SoundManager.ListenerX = player_state.XPos;
+					SoundManager.ListenerY = player_state.YPos;
 
                     // Scales pixels to clip space using the selected resolution; the negative Y
                     // scale flips screen coordinates so Y grows downward.

@@ -697,7 +697,8 @@ namespace SpritePlatformWin
 
 		public override string ConvertPath( string inp )
 		{
-			return inp;
+			// Stored paths use backslashes; this system's separator may differ.
+			return inp.Replace( '\\', Path.DirectorySeparatorChar );
 		}
 
 		public override byte [] ReadAllBytes( string input_path )
