@@ -20,6 +20,7 @@ public class FixAlphaTests
             bitmap.Save(path, ImageFormat.Png);
         }
         byte[] before = File.ReadAllBytes(path);
+        File.SetLastWriteTimeUtc(path, new DateTime(2000, 1, 1));
         string saved = Directory.GetCurrentDirectory();
         try
         {
@@ -31,6 +32,7 @@ public class FixAlphaTests
         {
             Directory.SetCurrentDirectory(saved);
         }
+        Assert.True(File.GetLastWriteTimeUtc(path).Year > 2000);
         using (Bitmap old_bitmap = new Bitmap(new MemoryStream(before)))
         using (Bitmap new_bitmap = new Bitmap(path))
         {

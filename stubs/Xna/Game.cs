@@ -54,7 +54,9 @@ namespace Microsoft.Xna.Framework
             Stopwatch watch = Stopwatch.StartNew();
             TimeSpan last = TimeSpan.Zero;
             Timer timer = new Timer();
-            timer.Interval = 16;
+            // Timers tick at their platform's granularity: 10 ms gives about 60 ticks a second on
+            // Windows and under Mono.
+            timer.Interval = 10;
             timer.Tick += delegate
             {
                 TimeSpan now = watch.Elapsed;

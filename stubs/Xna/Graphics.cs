@@ -19,10 +19,33 @@ namespace Microsoft.Xna.Framework.Graphics
 
         internal GraphicsDevice(int width, int height) { Viewport = new Viewport(0, 0, width, height); }
 
+        /// <summary>A device for a control's window: input is then read from that window.</summary>
+        public GraphicsDevice(GraphicsAdapter adapter, GraphicsProfile profile, PresentationParameters parameters)
+            : this(parameters.BackBufferWidth, parameters.BackBufferHeight)
+        {
+            System.Windows.Forms.Control window = System.Windows.Forms.Control.FromHandle(parameters.DeviceWindowHandle);
+            Microsoft.Xna.Framework.Input.Keyboard.Watch(window);
+            Microsoft.Xna.Framework.Input.Mouse.Watch(window);
+        }
+
         public void SetRenderTarget(RenderTarget2D render_target) { m_render_target = render_target; }
         public void SetVertexBuffer(VertexBuffer vertex_buffer) { m_vertex_buffer = vertex_buffer; }
         public void Clear(Color color) { }
         public void DrawPrimitives(PrimitiveType primitive_type, int start_vertex, int primitive_count) { }
+        public void Present() { }
+    }
+
+    public class PresentationParameters
+    {
+        public int BackBufferWidth, BackBufferHeight;
+        public IntPtr DeviceWindowHandle;
+    }
+
+    public enum GraphicsProfile { Reach }
+
+    public interface IGraphicsDeviceService
+    {
+        GraphicsDevice GraphicsDevice { get; }
     }
 
     public struct Viewport

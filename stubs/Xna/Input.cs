@@ -25,12 +25,16 @@ namespace Microsoft.Xna.Framework.Input
     {
         static readonly HashSet<Keys> s_held = new HashSet<Keys>();
 
-        internal static void Watch(Form form)
+        /// <summary>Keys count as held from KeyDown to KeyUp in the window, or until it loses focus.</summary>
+        internal static void Watch(Control window)
         {
-            form.KeyPreview = true;
-            form.KeyDown += delegate(object sender, KeyEventArgs e) { lock (s_held) s_held.Add((Keys)e.KeyValue); };
-            form.KeyUp += delegate(object sender, KeyEventArgs e) { lock (s_held) s_held.Remove((Keys)e.KeyValue); };
-            form.Deactivate += delegate { lock (s_held) s_held.Clear(); };
+            if (window is Form)
+            {
+                ((Form)window).KeyPreview = true;
+            }
+            window.KeyDown += delegate(object sender, KeyEventArgs e) { lock (s_held) s_held.Add((Keys)e.KeyValue); };
+            window.KeyUp += delegate(object sender, KeyEventArgs e) { lock (s_held) s_held.Remove((Keys)e.KeyValue); };
+            window.LostFocus += delegate { lock (s_held) s_held.Clear(); };
         }
 
         public static KeyboardState GetState()
@@ -48,10 +52,10 @@ namespace Microsoft.Xna.Framework.Input
     {
         static MouseButtons s_held;
 
-        internal static void Watch(Form form)
+        internal static void Watch(Control window)
         {
-            form.MouseDown += delegate(object sender, MouseEventArgs e) { s_held |= e.Button; };
-            form.MouseUp += delegate(object sender, MouseEventArgs e) { s_held &= ~e.Button; };
+            window.MouseDown += delegate(object sender, MouseEventArgs e) { s_held |= e.Button; };
+            window.MouseUp += delegate(object sender, MouseEventArgs e) { s_held &= ~e.Button; };
         }
 
         public static MouseState GetState()
