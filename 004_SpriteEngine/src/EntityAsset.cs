@@ -33,7 +33,8 @@ namespace SpriteEngine
 
         public void RemapSounds(int[] remap_array)
         {
-            if (m_props.Events != null)
+            // An asset still loading has no lookup yet; FinalizeLoad builds it with current indices.
+            if (m_asset_lookup != null)
             {
                 int num_events = m_props.Events.Length;
 
@@ -51,7 +52,8 @@ namespace SpriteEngine
 
         public void RemapEntities(int[] remap_array)
         {
-            if (m_props.Events != null)
+            // An asset still loading has no lookup yet; FinalizeLoad builds it with current indices.
+            if (m_asset_lookup != null)
             {
                 int num_events = m_props.Events.Length;
 
