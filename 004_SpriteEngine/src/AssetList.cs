@@ -20,7 +20,7 @@ namespace SpriteEngine
 			// Without the folder no watcher runs and its assets never hot-reload.
 			if (Directory.Exists(Environment.CurrentDirectory + "\\" + directory))
 			{
-				m_watcher.Path = Environment.CurrentDirectory + "\\" + directory;
+				m_watcher.Path = (Environment.CurrentDirectory + "\\" + directory).Replace('\\', Path.DirectorySeparatorChar);
 				m_watcher.NotifyFilter = NotifyFilters.LastWrite;
 				m_watcher.Changed += new FileSystemEventHandler(AssetFileChanged);
 				m_watcher.Filter = "*.*";
@@ -52,9 +52,9 @@ namespace SpriteEngine
 
 		public void AssetFileChanged(object sender, FileSystemEventArgs e)
 		{
-			// The path relative to the working directory must hash the same as the asset's own
-			// path for the id to match.
-			String relative_path = e.FullPath.Substring(Environment.CurrentDirectory.Length + 1);
+			// The path relative to the working directory, in the stored backslash form, must hash
+			// the same as the asset's own path for the id to match.
+			String relative_path = e.FullPath.Substring(Environment.CurrentDirectory.Length + 1).Replace(Path.DirectorySeparatorChar, '\\');
 			if (e.ChangeType == WatcherChangeTypes.Changed)
 			{
 				int asset_id = Sprite.SpriteHash.FileNameHash(relative_path);

@@ -650,7 +650,7 @@ namespace SpritePlatformWin
 			// XNA needs FrameworkDispatcher.Update pumped before MediaPlayer is used.
 			FrameworkDispatcher.Update();
 
-			string full_path = Environment.CurrentDirectory + "\\" + song_path;
+			string full_path = ConvertPath( Environment.CurrentDirectory + "\\" + song_path );
 			if( !File.Exists( full_path ) )
 				return;
 
