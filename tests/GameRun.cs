@@ -34,18 +34,24 @@ static class GameRun
         }
         else
         {
-            EntityManager.DestroyAllEntities(Platform);
-            EntityManager.FinalizeEntityDeletes(Platform);
-            MapManager.DestroyAllMaps(Platform);
-            SpriteGame.GameMain.Deinit(Platform);
-            DialogManager.Clear();
-            Globals.DisableUI = CutsceneManager.CutsceneActive = Globals.DebugMove = false;
+            Clear();
         }
         AssetLoader.LoadAsset(Platform, map);
         Load();
         MapManager.CreateMap(map, Platform);
         SpriteGame.GameMain.SpawnHero(Platform);
         EntityManager.UpdateEntities(Platform);
+    }
+
+    /// <summary>Removes the entities and maps and the state a level leaves behind.</summary>
+    public static void Clear()
+    {
+        EntityManager.DestroyAllEntities(Platform);
+        EntityManager.FinalizeEntityDeletes(Platform);
+        MapManager.DestroyAllMaps(Platform);
+        SpriteGame.GameMain.Deinit(Platform);
+        DialogManager.Clear();
+        Globals.DisableUI = CutsceneManager.CutsceneActive = Globals.DebugMove = false;
     }
 
     static void Load()

@@ -29,7 +29,7 @@ namespace SpriteGame
         public string Anim;
         public Boolean EnableMovement;
 
-        public string Dialog;
+        public string Dialog { get; set; }
 
 
 
