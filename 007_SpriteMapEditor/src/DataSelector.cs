@@ -266,13 +266,16 @@ namespace SpriteMapEditor
             string root = Directory.GetCurrentDirectory() + "\\";
             string path = root + content;
             string[] files = Directory.GetFiles(path);
+            // Listed by name, as Windows gives them; other systems give them in any order.
+            Array.Sort(files);
             
             foreach (string file in files)
             {
                 if ((filter_text.Length == 0)
                     || (file.Substring(path.Length).IndexOf(filter_text) != -1))
                 {
-                    list.Items.Add(file.Substring(root.Length));
+                    // Stored paths use backslashes, whatever separator GetFiles gives.
+                    list.Items.Add(file.Substring(root.Length).Replace('/', '\\'));
                 }
             }
             

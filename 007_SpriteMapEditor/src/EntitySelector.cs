@@ -95,7 +95,7 @@ namespace SpriteMapEditor
 				if (texture == -1)
 					return;
 
-				m_bitmap = new Bitmap(data.Textures[texture].TextureFile);
+				m_bitmap = new Bitmap(data.Textures[texture].TextureFile.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 				m_tile_width = data.Textures[texture].TileWidth;
 				m_tile_height = data.Textures[texture].TileHeight;
 

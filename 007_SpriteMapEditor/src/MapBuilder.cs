@@ -23,7 +23,6 @@ using SpriteXnaSpriteBatch = System.Object;
 using System.Windows.Forms;
 using System.IO;
 using LitJson;
-using Sprite;
 
 namespace SpriteMapEditor
 {

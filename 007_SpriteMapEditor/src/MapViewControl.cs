@@ -92,9 +92,14 @@ namespace SpriteMapEditor
             m_timer = Stopwatch.StartNew();
             Magnification = 2;
 
-            Application.Idle += new EventHandler(delegate(object sender, EventArgs e) {
+            // A timer rather than Application.Idle repaints the view: on Mono, invalidating on
+            // every idle leaves the other windows unpainted.
+            Timer timer = new Timer();
+            timer.Interval = 16;
+            timer.Tick += new EventHandler(delegate(object sender, EventArgs e) {
                 Invalidate();
             });
+            timer.Start();
         }
 
         public void MapViewControl_MouseMove(object sender, MouseEventArgs e)
@@ -112,6 +117,8 @@ namespace SpriteMapEditor
 
         private void MapViewControl_MouseDown(object sender, MouseEventArgs e)
         {
+            // The keys below need the focus, which Mono's UserControl doesn't take on a click.
+            Focus();
             if (e.Button == MouseButtons.Left)
             {
                 m_map_builder.LeftClick();

@@ -160,6 +160,7 @@ namespace SpriteMapEditor
             string root = Directory.GetCurrentDirectory() + "\\";
             string path = root + content;
             string[] files = Directory.GetFiles(path);
+            Array.Sort(files);
             
             foreach (string file in files)
             {
@@ -167,20 +168,21 @@ namespace SpriteMapEditor
                 if ((filter_text.Length == 0)
                     || (file.Substring(path.Length).IndexOf(filter_text, StringComparison.CurrentCultureIgnoreCase) != -1))
                 {
-                    list.Items.Add(file.Substring(root.Length));
+                    list.Items.Add(file.Substring(root.Length).Replace('/', '\\'));
                 }
             }
             
             content = "Songs";
             path = root + content;
             files = Directory.GetFiles(path);
+            Array.Sort(files);
             
             foreach (string file in files)
             {
                 if ((filter_text.Length == 0)
                     || (file.Substring(path.Length).IndexOf(filter_text, StringComparison.CurrentCultureIgnoreCase) != -1))
                 {
-                    list.Items.Add(file.Substring(root.Length));
+                    list.Items.Add(file.Substring(root.Length).Replace('/', '\\'));
                 }
             }
             
