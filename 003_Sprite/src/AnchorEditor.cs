@@ -143,6 +143,7 @@ namespace Sprite
 			// here.
 			m_sprite_data.SpriteSave.Anchors[ m_anchor_index ].DefaultX = m_anchor_start_x + ( m_mouseover_x - m_drag_start_x );
 			m_sprite_data.SpriteSave.Anchors[ m_anchor_index ].DefaultY = m_anchor_start_y + ( m_mouseover_y - m_drag_start_y );
+			m_sprite_data.SetDataChanged();
 
 			Invalidate();
 		}

@@ -50,6 +50,7 @@ namespace Sprite
 
                 anchor.Name = nf.m_filename;
                 m_sprite_data.SpriteSave.Anchors.Add(anchor);
+                m_sprite_data.SetDataChanged();
                 anchorList.Items.Add(anchor.Name);
             }
 
@@ -98,6 +99,7 @@ namespace Sprite
             // Remapping must run first because it reads SelectedIndex, and removing the list box
             // item changes it.
             m_sprite_data.SpriteSave.Anchors.RemoveAt(anchorList.SelectedIndex);
+            m_sprite_data.SetDataChanged();
             anchorList.Items.RemoveAt(anchorList.SelectedIndex);
         }
 
@@ -105,6 +107,9 @@ namespace Sprite
         {
             m_sprite_data = sprite_data;
             anchorList.Items.Clear();
+            // Under Mono, Clear raises no SelectedIndexChanged, so the editor is told there is no
+            // anchor selected; else it keeps an index into the previous file's anchors.
+            anchorEditor.SelectedIndex = -1;
             if (m_sprite_data == null)
             {
                 return;

@@ -81,15 +81,9 @@ namespace Sprite {
         }
 
         private void changeFrames_Click(object sender, EventArgs e) {
-            // The list starts with the hashes of the current frames and is passed to
-            // AnimFrameSelector. After OK, every hash still in it is appended as a new frame with
-            // delay 7.
+            // The list starts empty and is passed to AnimFrameSelector. After OK, every hash picked
+            // is appended as a new frame with delay 7.
             List<long> frame_list = new List<long>();
-
-            int num_existing_frames = m_sprite_data.SpriteSave.Anims[m_anim_index].Frames.Count;
-            for (int i = 0; i < num_existing_frames; ++i) {
-                frame_list.Add(m_sprite_data.SpriteSave.Anims[m_anim_index].Frames[i].FrameHash);
-            }
 
             AnimFrameSelector frame_selector = new AnimFrameSelector(m_sprite_data, frame_list);
             if (frame_selector.ShowDialog() == DialogResult.OK && frame_list.Count > 0) {
@@ -113,14 +107,16 @@ namespace Sprite {
         }
 
         /// <summary>
-        /// Used when panels are reindexed after a deletion. It updates only when the index changes,
-        /// which avoids restarting the preview for nothing.
+        /// Used when panels are reindexed after a deletion. It updates only when the index or the
+        /// animation at it changes, which avoids restarting the preview for nothing; a reused row
+        /// also takes the animation's name.
         /// </summary>
         public int AnimIndex {
             set {
-                if (m_anim_index != value) {
+                if (m_anim_index != value || m_sprite_animation != m_sprite_data.SpriteSave.Anims[value]) {
                     m_anim_index = value;
                     UpdateAnimation();
+                    animName.Text = m_sprite_animation.Name;
                 }
             }
         }

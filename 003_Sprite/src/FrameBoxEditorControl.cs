@@ -37,6 +37,8 @@ namespace Sprite
         private int m_edge_start_y;
         private int m_edge_drag_offset_x;
         private int m_edge_drag_offset_y;
+        private int m_select_drag_offset_x;
+        private int m_select_drag_offset_y;
         private int m_edge_height;
         private int m_edge_width;
 
@@ -367,6 +369,9 @@ namespace Sprite
                     {
                         Checkpoint();
                         m_dragging = true;
+                        // The selection keeps its offset from the cursor cell while dragged.
+                        m_select_drag_offset_x = m_mouseover_x - m_select_x;
+                        m_select_drag_offset_y = m_mouseover_y - m_select_y;
                     }
                     else
                     {
@@ -479,7 +484,8 @@ namespace Sprite
 
                 // Both corners of the moving selection are added before it moves. Example:
                 // m_select_x 2, width 3, magnification 8 and scroll 0 give a far edge at (2+3+1)*8
-                // = 48 px. The move is the change in cursor cell since the last event.
+                // = 48 px. The selection then follows the cursor cell at the offset taken on
+                // MouseDown.
                 if (m_dragging)
                 {
                     int sel_x2 = (m_select_x + m_selection_width + 1) * scaled_pixel_size - HScroll.Value;
@@ -490,8 +496,8 @@ namespace Sprite
                     right = Math.Max(right, sel_x2) + scaled_pixel_size;
                     bottom = Math.Max(bottom, sel_y2) + scaled_pixel_size;
 
-                    m_select_x += m_mouseover_x - old_over_x;
-                    m_select_y += m_mouseover_y - old_over_y;
+                    m_select_x = m_mouseover_x - m_select_drag_offset_x;
+                    m_select_y = m_mouseover_y - m_select_drag_offset_y;
                 }
             }
             else if (m_tool == FrameEditorTool.EdgeTool)

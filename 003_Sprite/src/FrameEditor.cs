@@ -488,9 +488,11 @@ namespace Sprite
                 frameAnchorEditor.Left = 0;
                 frameAnchorEditor.Top = 0;
 
-                // Removing the selected collision tab moves the selection to another page. That
+                // The first tab that stays is selected before the collision tabs are removed; under
+                // Mono, removing the selected tab leaves the next page hidden. The selection change
                 // fires tabControl_SelectedIndexChanged, which points the preview at that tab's
                 // box type.
+                tabControl.SelectedTab = damage1;
                 tabControl.Controls.Remove(collision);
                 tabControl.Controls.Remove(groundCollision);
             }
@@ -855,8 +857,8 @@ namespace Sprite
 
         /// <summary>
         /// Setting Checked here fires the three CheckedChanged handlers, which write the same bits
-        /// back into the frame's metadata. When the frame has no metadata entry those handlers find
-        /// nothing and change nothing, so the boxes just show cleared.
+        /// back into the frame's metadata. A tile with no metadata entry gets an empty one, so the
+        /// boxes show cleared and a later check has an entry to write to.
         /// </summary>
         void UpdateFlags()
         {
@@ -875,6 +877,8 @@ namespace Sprite
                 }
                 else
                 {
+                    frame_meta_data = new SpriteFrameMetaData();
+                    m_sprite_data.SpriteSave.FrameMetaData.Add(m_frame_data.FrameHash, frame_meta_data);
                     mirrorHorz.Checked = false;
                     mirrorVert.Checked = false;
                     allowRotate.Checked = false;

@@ -224,6 +224,15 @@ namespace Sprite
             SaveFile();
         }
 
+        private void reloadToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            // Reads the open file again in its own mode; unsaved changes are dropped.
+            if (m_file_path != "")
+            {
+                LoadFile(m_sprite_data.TileSheetMode);
+            }
+        }
+
         private Bitmap LoadImage( string file )
         {
 
@@ -373,6 +382,12 @@ namespace Sprite
             {
                 removeImage.Enabled = false;
                 changeProperties.Enabled = false;
+
+                // Nothing is selected, so the previous file's image and numbers are cleared.
+                importFrameViewControl.Bmp = null;
+                imageDimensions.Text = "Image Dimensions: ";
+                tileDimensions.Text = "Tile Dimensions: ";
+                frameCount.Text = "Frame Count: 0";
             }
             else
             {
@@ -502,7 +517,7 @@ namespace Sprite
             try
             {
                 // Try to load it
-                bmp = new Bitmap(full_name);
+                bmp = new Bitmap(full_name.Replace('\\', Path.DirectorySeparatorChar));
             }
             catch ( Exception ex )
             {
@@ -567,9 +582,12 @@ namespace Sprite
                     // reset the frames
                     RemoveFramesForTexture(texture_file);
 
-                    // set the dimensions
+                    // set the dimensions; the texture entry is a struct, so the copy is stored
+                    // back before the texture is reselected
                     texture_file.TileWidth = import.TileWidth;
                     texture_file.TileHeight = import.TileHeight;
+                    m_sprite_data.SpriteSave.Textures[m_slected_texture] = texture_file;
+                    m_sprite_data.SetDataChanged();
 
                     // split bitmap again for the frames
                     SplitBitmapIntoFrames(bmp, texture_file);
@@ -577,8 +595,6 @@ namespace Sprite
                     // Reselect the texture
                     TextureSelected(m_slected_texture);
                 }
-
-                m_sprite_data.SpriteSave.Textures[m_slected_texture] = texture_file;
             }
 
         }
@@ -742,7 +758,7 @@ namespace Sprite
         {
             long file_hash = SpriteHash.FileNameHash(sprite_texture_file.TextureFile);
             // Frame keys for a texture carry its file name hash in the upper 32 bits. A key is
-            // selected when it has every bit of that shifted hash set.
+            // selected when its upper 32 bits equal that shifted hash.
             long masked_hash = file_hash << 32;
 
             // Keys are collected first and removed afterwards, because the dictionary cannot be
@@ -751,7 +767,7 @@ namespace Sprite
 
             foreach ( KeyValuePair<long, FrameData> data in m_sprite_data.Frames )
             {
-                if ((data.Key & masked_hash) == masked_hash)
+                if ((data.Key & ~0xFFFFFFFFL) == masked_hash)
                 {
                     // Generate temp list
                     frames_to_remove.Add(data.Key);
@@ -780,7 +796,7 @@ namespace Sprite
                 Bitmap bmp;
                 try
                 {
-                    bmp = new Bitmap(Directory.GetCurrentDirectory() + "\\" + texture_file.TextureFile);
+                    bmp = new Bitmap((Directory.GetCurrentDirectory() + "\\" + texture_file.TextureFile).Replace('\\', Path.DirectorySeparatorChar));
                 }
                 catch ( Exception )
                 {

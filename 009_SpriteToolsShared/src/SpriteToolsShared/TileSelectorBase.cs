@@ -110,10 +110,10 @@ namespace SpriteToolsShared
         //-----------------------------------------------------------------------------
         ~TileSelectorBase()
         {
-            m_border_pen.Dispose();
-            m_mouseover_brush.Dispose();
-            m_selected_brush.Dispose();
-            m_mouse_and_selected_brush.Dispose();
+            m_border_pen?.Dispose();
+            m_mouseover_brush?.Dispose();
+            m_selected_brush?.Dispose();
+            m_mouse_and_selected_brush?.Dispose();
             if( m_bitmaps != null )
             {
                 foreach( Bitmap bmp in m_bitmaps )
@@ -124,7 +124,7 @@ namespace SpriteToolsShared
                     }
                 }
             }
-            m_timer.Dispose();
+            m_timer?.Dispose();
         }
 
         //-----------------------------------------------------------------------------
@@ -312,6 +312,8 @@ namespace SpriteToolsShared
             int y = e.Y + vScrollBar.Value; // offset the "scroll"
 
             FrameData frame_data = new FrameData();
+            // A miss leaves this as "not an animation", so a click on empty space selects nothing.
+            frame_data.AnimIndex = -1;
             Rectangle rect = new Rectangle();
 
             // Mouse wheel messages go to the focused control, so hovering takes focus.
@@ -468,7 +470,7 @@ namespace SpriteToolsShared
                 int i = file_full_path.LastIndexOf( '\\' );
                 string asset_path = file_full_path.Substring(0, i);
                 string asset_file = file_full_path.Substring(i + 1);
-                watcher.Path = asset_path;
+                watcher.Path = asset_path.Replace('\\', Path.DirectorySeparatorChar);
                 // Only content writes trigger a reload.
                 watcher.NotifyFilter = NotifyFilters.LastWrite;
                 watcher.Changed += this.AssetFileChanged;
@@ -481,7 +483,7 @@ namespace SpriteToolsShared
             {
                 try
                 {
-                    Bitmap bmp = new Bitmap(file.TextureFile);
+                    Bitmap bmp = new Bitmap(file.TextureFile.Replace('\\', Path.DirectorySeparatorChar));
                     m_bitmaps.Add(bmp);
 
                     FileSystemWatcher watcher = new FileSystemWatcher();
@@ -489,7 +491,7 @@ namespace SpriteToolsShared
                     int slash = file_full_path.LastIndexOf( '\\' );
                     string asset_path = file_full_path.Substring(0, slash);
                     string asset_file = file_full_path.Substring(slash + 1);
-                    watcher.Path = asset_path;
+                    watcher.Path = asset_path.Replace('\\', Path.DirectorySeparatorChar);
                     watcher.NotifyFilter = NotifyFilters.LastWrite;
                     watcher.Changed += this.AssetFileChanged;
                     watcher.Filter = asset_file;
