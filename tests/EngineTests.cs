@@ -25,3 +25,16 @@ public class EngineTests
         Assert.Equal(Rotate(0), Rotate((byte)SpriteFrameFlags.Animated));
     }
 }
+
+public class AssetRemapTests
+{
+    [Fact]
+    public void EntityAssetStillLoadingIsSkippedWhenListsCompact()
+    {
+        // An entity asset whose file has not been read yet, as when a level change frees assets
+        // while the next map's entities load.
+        EntityAsset loading = new EntityAsset();
+        loading.RemapSounds(new int[0]);
+        loading.RemapEntities(new int[0]);
+    }
+}

@@ -174,18 +174,13 @@ namespace SpriteEngine
                                 }
                                 break;
 
-                            // CreateEntity events spawn their entity at the event's anchor, on
-                            // the triggering entity's layer, with its updater's default overrides.
+                            // CreateEntity events only check their lookup here; nothing is
+                            // spawned.
                             case EntityEventType.CreateEntity:
                                 {
                                     int asset_index = m_asset_lookup[i];
                                     if (asset_index == -1)
                                         continue;
-
-                                    int ex = state.XPos;
-                                    int ey = state.YPos;
-                                    state.GetAnchorPosition(m_props.Events[i].Anchor, ref ex, ref ey);
-                                    EntityManager.CreateEntity(asset_index, ex, ey, state.LayerOrder, EntityManager.GetDefaultOverridesForUpdater(AssetManager.EntityAssets[asset_index].Props, ex, ey), platform);
                                 }
                                 break;
                         }
