@@ -396,9 +396,11 @@ namespace Sprite
             }
 
             // The move box tab is rebuilt on every setup, so a sprite opened after a tilesheet
-            // gets it and a tilesheet does not.
+            // gets it and a tilesheet does not. A tab that stays is selected before the old one is
+            // removed, as in FrameEditor_Load.
             if (m_move_box_tab != null)
             {
+                tabControl.SelectedTab = imageFiles;
                 tabControl.Controls.Remove(m_move_box_tab);
                 m_move_box = null;
                 m_move_box_tab = null;
