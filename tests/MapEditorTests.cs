@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -187,6 +188,13 @@ public class MapEditorTests
         MapData saved = SaveAndOpen(builder);
         Assert.Equal("Entities\\Number3.entity", saved.EntityLayers[0].Entities.Single().EntityType);
         Assert.Equal(200, builder.EntityLayers[0].Entities.Single().EntityOverrides.X);
+
+        // The entity under the cursor is highlighted; selecting an empty layer leaves no highlight.
+        builder.SetEntityLayer(0);
+        builder.SetMousePos(201, 51);
+        builder.CreateEntityLayer("Empty");
+        builder.SetEntityLayer(1);
+        builder.Draw(320, 240, 0, 0);
     }
 
     [Fact]
@@ -234,7 +242,9 @@ public class MapEditorTests
     {
         MapBuilder builder = Builder();
         builder.SelectMapProperties();
-        ((SpriteGame.MapProperties)s_selected).Song = "Songs\\Title.mp3";
+        // Chosen from the property grid's drop-down, which lists stored paths.
+        PropertyDescriptor song = TypeDescriptor.GetProperties(s_selected)["Song"];
+        song.SetValue(s_selected, song.Converter.GetStandardValues().Cast<string>().First(value => value.Contains("Title")));
 
         SaveAndOpen(builder);
         builder.SelectMapProperties();

@@ -227,8 +227,8 @@ namespace SpriteEngine
 				foreach (string file in directory)
 				{
 					// Strips the working directory and separator so values are relative paths such
-					// as "Images\a.png".
-					string relative_name = file.Substring(Directory.GetCurrentDirectory().Length + 1);
+					// as "Images\a.png", in that stored form whatever separator the system gives.
+					string relative_name = file.Substring(Directory.GetCurrentDirectory().Length + 1).Replace('/', '\\');
 					// Substring match, so an extension appearing anywhere in the name also
 					// matches.
 					if (relative_name.IndexOf(Extension) == -1)

@@ -362,11 +362,14 @@ namespace SpriteMapEditor
         }
 
         /// <summary>
-        /// Clears every "current layer" index, the brushes and the selection flag. Every
-        /// SetXxxLayer calls this first, so at most one kind of layer is current at a time.
+        /// Clears every "current layer" index, the brushes, the highlight and the selection flag.
+        /// Every SetXxxLayer calls this first, so at most one kind of layer is current at a time.
         /// </summary>
         public void SetInvalidLayer()
         {
+            m_highlighted_tile = -1;
+            m_highlighted_entity = -1;
+
             m_cur_tile_layer = -1;
             m_cur_tile_hash = -1;
 

@@ -228,8 +228,9 @@ namespace SpriteMapEditor
                 }
 
                 // Scrollbars and extents refresh at most once per whole second of TickCount, not
-                // every frame.
-                if (m_extents_update != (Environment.TickCount / 1000))
+                // every frame, and not during play, so the bars keep the view from before play
+                // for stop's return-after-play.
+                if (!m_playing && m_extents_update != (Environment.TickCount / 1000))
                 {
                     m_extents_update = Environment.TickCount / 1000;
                     UpdateScrolls();
