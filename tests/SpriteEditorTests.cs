@@ -171,6 +171,21 @@ public class SpriteEditorTests : IDisposable
             .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
     }
 
+    /// <summary>Drags from cell to cell in a frame editor grid drawn at the given pixels per cell.</summary>
+    static void Drag(FrameEditorBaseControl grid, int cell, int x1, int y1, int x2, int y2)
+    {
+        int[] px = { x1 * cell - grid.HScroll.Value + cell / 2, y1 * cell - grid.VScroll.Value + cell / 2, x2 * cell - grid.HScroll.Value + cell / 2, y2 * cell - grid.VScroll.Value + cell / 2 };
+        Mouse(grid, "Move", MouseButtons.None, px[0], px[1]);
+        Mouse(grid, "Down", MouseButtons.Left, px[0], px[1]);
+        Mouse(grid, "Move", MouseButtons.Left, px[2], px[3]);
+        Mouse(grid, "Up", MouseButtons.Left, px[2], px[3]);
+    }
+
+    static void Key(Form form, Keys keys)
+    {
+        typeof(FrameEditor).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new Message(), keys });
+    }
+
     /// <summary>Clicks a frame in the main window's frame grid, which opens the frame editor.</summary>
     void OpenFrame(int x, int y, Action<Form> reply)
     {
@@ -323,32 +338,97 @@ public class SpriteEditorTests : IDisposable
         {
             FrameEditorBaseControl damage = Find<FrameEditorBaseControl>(form, "frameEditorControlDamage1");
             Assert.True(damage.Visible);
-            MethodInfo key = typeof(FrameEditor).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
-            // Drags from cell to cell at the starting zoom of 4 pixels per cell.
-            Action<int, int, int, int> drag = (x1, y1, x2, y2) =>
-            {
-                int[] px = { x1 * 4 - damage.HScroll.Value + 1, y1 * 4 - damage.VScroll.Value + 1, x2 * 4 - damage.HScroll.Value + 1, y2 * 4 - damage.VScroll.Value + 1 };
-                Mouse(damage, "Move", MouseButtons.None, px[0], px[1]);
-                Mouse(damage, "Down", MouseButtons.Left, px[0], px[1]);
-                Mouse(damage, "Move", MouseButtons.Left, px[2], px[3]);
-                Mouse(damage, "Up", MouseButtons.Left, px[2], px[3]);
-            };
-            drag(2, 3, 5, 6);
-            key.Invoke(form, new object[] { new Message(), Keys.Control | Keys.Z });
+            // The starting zoom is 4 pixels per cell.
+            Drag(damage, 4, 2, 3, 5, 6);
+            Key(form, Keys.Control | Keys.Z);
             Assert.Empty(Data().SpriteSave.FrameMetaData[Hash("Images\\hero.png", 0, 0)].BoxLists[0].Boxes);
-            key.Invoke(form, new object[] { new Message(), Keys.Control | Keys.Y });
+            Key(form, Keys.Control | Keys.Y);
             // The select tool lifts the box, a drag inside moves it 3 cells right, and the
             // rectangle tool drops it.
-            key.Invoke(form, new object[] { new Message(), Keys.S });
-            drag(1, 2, 7, 8);
-            drag(3, 4, 6, 4);
-            key.Invoke(form, new object[] { new Message(), Keys.R });
+            Key(form, Keys.S);
+            Drag(damage, 4, 1, 2, 7, 8);
+            Drag(damage, 4, 3, 4, 6, 4);
+            Key(form, Keys.R);
             form.Close();
         });
 
         SpriteFrameDataBoxList list = Data().SpriteSave.FrameMetaData[Hash("Images\\hero.png", 0, 0)].BoxLists.Single(l => l.Type == SpriteFrameDataType.Damage1);
         SpriteFrameDataBox box = list.Boxes.Single();
         Assert.Equal(new[] { 5, 3, 8, 6 }, new[] { box.StartX, box.StartY, box.EndX, box.EndY });
+    }
+
+    [Fact]
+    public void FrameEditorDrawsInTheMarginUndoesAnEdgeMoveAndClampsARectangle()
+    {
+        NewSpriteWithImage("Images\\hero.png", 16);
+
+        OpenFrame(5, 5, form =>
+        {
+            FrameEditorBaseControl damage = Find<FrameEditorBaseControl>(form, "frameEditorControlDamage1");
+            Func<int[]> box = () =>
+            {
+                SpriteFrameDataBox b = Data().SpriteSave.FrameMetaData[Hash("Images\\hero.png", 0, 0)].BoxLists[0].Boxes[0];
+                return new[] { b.StartX, b.StartY, b.EndX, b.EndY };
+            };
+            // Cells left of and above the frame are negative.
+            Drag(damage, 4, -2, -1, 1, 1);
+            Assert.Equal(new[] { -2, -1, 1, 1 }, box());
+            // The edge tool drags the right edge 2 cells out, and undo brings it back.
+            Key(form, Keys.E);
+            Drag(damage, 4, 2, 0, 4, 0);
+            Assert.Equal(new[] { -2, -1, 3, 1 }, box());
+            Key(form, Keys.Control | Keys.Z);
+            Assert.Equal(new[] { -2, -1, 1, 1 }, box());
+            // At 1 pixel a cell the whole grid, 100 cells of margin on each side, fits in the view;
+            // a rectangle pressed right of it ends at the grid's last column.
+            Key(form, Keys.R);
+            for (int i = 0; i < 3; ++i)
+                ((ToolStrip)Find<Control>(form, "toolStrip")).Items["toolStripButtonZoomOut"].PerformClick();
+            Assert.True(damage.Width > 16 + 100 + 100 + 20);
+            Drag(damage, 1, 16 + 100 + 20, 5, 10, 10);
+            Assert.Contains(Data().SpriteSave.FrameMetaData[Hash("Images\\hero.png", 0, 0)].BoxLists[0].Boxes, b => b.StartX == 10 && b.EndX == 16 + 100 - 1);
+            form.Close();
+        });
+    }
+
+    [Fact]
+    public void SpriteWithAMissingImageOpensAndTheImageIsRemoved()
+    {
+        NewSpriteWithImage("Images\\hero.png", 16);
+        Menu("saveToolStripMenuItem");
+        File.Delete(Path.Combine("Images", "hero.png"));
+
+        Menu("spriteToolStripMenuItem1", Pick("hero.sprite"));
+        Assert.Equal("Sprite Editor - hero.sprite", m_editor.Text);
+        Assert.Equal("Image Dimensions: ", Find<Label>(m_editor, "imageDimensions").Text);
+        Click(() => m_editor, "removeImage");
+
+        Assert.Empty(Data().SpriteSave.Textures);
+    }
+
+    [Fact]
+    public void UnsavedChangesAreAskedForBeforeAnotherFileAndKeptWhenTheSaveFails()
+    {
+        NewSpriteWithImage("Images\\hero.png", 16);
+        Menu("saveToolStripMenuItem");
+        Click(() => Find<Control>(m_editor, "anchorEditorContainer"), "addAnchor", Name("hand"));
+
+        // Cancel keeps the file open; Yes saves it before the file dialog is shown.
+        Menu("spriteToolStripMenuItem1", Answer(DialogResult.Cancel));
+        Assert.Equal("hand", Data().SpriteSave.Anchors.Single().Name);
+        Menu("spriteToolStripMenuItem1", Answer(DialogResult.Yes), Pick("hero.sprite"));
+        Assert.Empty(m_replies);
+        Assert.Equal("hand", Data().SpriteSave.Anchors.Single().Name);
+
+        // A save that fails on closing keeps the window and the change.
+        Click(() => Find<Control>(m_editor, "anchorEditorContainer"), "addAnchor", Name("foot"));
+        File.Delete(Path.Combine("Sprites", "hero.sprite"));
+        Directory.CreateDirectory(Path.Combine("Sprites", "hero.sprite"));
+        Do(() => m_editor.Close(), Answer(DialogResult.Yes), Answer(DialogResult.OK));
+
+        Assert.Empty(m_replies);
+        Assert.False(m_editor.IsDisposed);
+        Assert.True(Data().m_data_changed);
     }
 
     [Fact]

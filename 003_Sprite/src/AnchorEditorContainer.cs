@@ -37,6 +37,11 @@ namespace Sprite
 
         private void addAnchor_Click(object sender, EventArgs e)
         {
+            if (m_sprite_data == null)
+            {
+                return;
+            }
+
             NewFile nf = new NewFile();
             nf.Text = "New Anchor";
             nf.ShowDialog();
@@ -112,6 +117,7 @@ namespace Sprite
             anchorEditor.SelectedIndex = -1;
             if (m_sprite_data == null)
             {
+                anchorEditor.Sprite = null;
                 return;
             }
 
@@ -141,6 +147,11 @@ namespace Sprite
 
         private void drawGrid_CheckedChanged(object sender, EventArgs e)
         {
+            if (m_sprite_data == null)
+            {
+                return;
+            }
+
             m_sprite_data.SpriteSave.DrawFrameGrid = drawGrid.Checked;
             anchorEditor.Invalidate();
         }

@@ -381,8 +381,9 @@ namespace Sprite
             }
             else if (m_tool == FrameEditorTool.RectangleTool)
             {
-                m_select_x = m_mouseover_x;
-                m_select_y = m_mouseover_y;
+                // The start cell is clamped to the margin bounds, as MouseMove clamps the cursor.
+                m_select_x = Math.Max(Math.Min(m_mouseover_x, m_frame_data.FrameWidth - 1 + m_buffer_size), 0 - m_buffer_size);
+                m_select_y = Math.Max(Math.Min(m_mouseover_y, m_frame_data.FrameHeight - 1 + m_buffer_size), 0 - m_buffer_size);
 
                 m_selecting = true;
             }
@@ -391,7 +392,9 @@ namespace Sprite
                 if (m_edge_valid == true)
                 {
                     // Stores where inside the edge the cursor grabbed it, so the edge moves by the
-                    // cursor's change, not to the cursor's cell.
+                    // cursor's change, not to the cursor's cell. The drag is checkpointed before it
+                    // moves anything, so undo brings the edge back.
+                    Checkpoint();
                     m_edge_drag_offset_x = m_mouseover_x - m_edge_start_x;
                     m_edge_drag_offset_y = m_mouseover_y - m_edge_start_y;
                     m_edge_moving = true;
@@ -506,8 +509,9 @@ namespace Sprite
                 {
                     // The cursor's position inside its cell, in screen pixels. It uses the
                     // scrolled mouse position, so it matches the cell grid.
-                    int edge_begin_offset_x = mouse_x % scaled_pixel_size;
-                    int edge_begin_offset_y = mouse_y % scaled_pixel_size;
+                    // Kept positive in the margin left of and above the frame.
+                    int edge_begin_offset_x = (mouse_x % scaled_pixel_size + scaled_pixel_size) % scaled_pixel_size;
+                    int edge_begin_offset_y = (mouse_y % scaled_pixel_size + scaled_pixel_size) % scaled_pixel_size;
 
                     bool old_edge_valid = m_edge_valid;
 
@@ -546,8 +550,8 @@ namespace Sprite
 
                     if (MoveEdge(offset_x, offset_y))
                     {
-                        // Boxes are rebuilt on each step without a checkpoint; MouseUp adds one
-                        // when the drag ends.
+                        // Boxes are rebuilt on each step without a checkpoint; MouseDown took one
+                        // when the drag began.
                         UpdateBoxes(false);
                     }
 
@@ -596,8 +600,9 @@ namespace Sprite
                     int end_x = Math.Max(m_select_x, m_mouseover_x);
                     int end_y = Math.Max(m_select_y, m_mouseover_y);
 
-                    // Indexes the grid directly. The ends stay in range only because MouseMove
-                    // clamps the cursor to the margin while m_selecting is set.
+                    // Indexes the grid directly. The ends stay in range only because MouseDown
+                    // clamps the start cell and MouseMove the cursor to the margin while
+                    // m_selecting is set.
                     for (int i = start_x; i <= end_x; ++i)
                     {
                         for (int j = start_y; j <= end_y; ++j)
@@ -694,11 +699,10 @@ namespace Sprite
             }
             else if (m_tool == FrameEditorTool.EdgeTool)
             {
-                // An edge drag is checkpointed once, when it ends.
+                // An edge drag was checkpointed once, when it began.
                 if (m_edge_moving == true)
                 {
                     m_edge_moving = false;
-                    Checkpoint();
                 }
             }
             // Ends the mouse capture set in MouseDown.

@@ -261,8 +261,9 @@ namespace Sprite
             int px = e.X + HScroll.Value;
             int py = e.Y + VScroll.Value;
 
-            m_mouseover_x = px / magnification;
-            m_mouseover_y = py / magnification;
+            // Rounded down, so the margin left of and above the frame gives negative cells.
+            m_mouseover_x = (int)Math.Floor((double)px / magnification);
+            m_mouseover_y = (int)Math.Floor((double)py / magnification);
         }
 
         /// <summary>

@@ -139,16 +139,15 @@ namespace Sprite
 			{
 				if(m_anim_index >= m_sprite_data.SpriteSave.Anims.Count)
 				{
-					// This branch steps the frame itself, so each call in all-frames mode also
-					// moves the preview forward by one.
-					m_anim_frame++;
+					// timer_Tick steps the frame; this only shows it, starting over when frames
+					// were removed.
 					if(m_anim_frame >= m_sprite_data.GetFrameCount())
 						m_anim_frame = 0;
 					FrameData frame_data_ = m_sprite_data.GetFrameData(m_anim_frame);
 					if(frame_data_ != null)
 						m_frame_preview.Frame = frame_data_;
 				}
-				else if(m_anim_frame < m_sprite_data.SpriteSave.Anims[m_anim_index].Frames.Count)
+				else if(m_anim_index != -1 && m_anim_frame < m_sprite_data.SpriteSave.Anims[m_anim_index].Frames.Count)
 				{
 					Int64 frame_hash = m_sprite_data.SpriteSave.Anims[m_anim_index].Frames[m_anim_frame].FrameHash;
 					FrameData frame_data;

@@ -64,8 +64,10 @@ namespace Sprite
                 var result = MessageBox.Show("You have unsaved changes.  Do you want to save before closing?", "Srsly?", MessageBoxButtons.YesNoCancel);
                 if (result == DialogResult.Yes)
                 {
-                    // If the save fails, SaveFile only shows a message and the form still closes.
+                    // If the save fails, SaveFile shows a message and leaves the changed flag set,
+                    // so the form stays open.
                     SaveFile();
+                    e.Cancel = m_sprite_data.m_data_changed;
                 }
                 if (result == DialogResult.Cancel)
                 {
@@ -113,8 +115,28 @@ namespace Sprite
 
         #region "-- File I/O --"
 
+        /// <summary>
+        /// Asks, as closing does, whether to save unsaved changes before another file replaces
+        /// them. Returns false when the user cancels or the save fails.
+        /// </summary>
+        private bool SaveChangesFirst()
+        {
+            if (m_sprite_data != null && m_sprite_data.m_data_changed)
+            {
+                var result = MessageBox.Show("You have unsaved changes.  Do you want to save first?", "Srsly?", MessageBoxButtons.YesNoCancel);
+                if (result == DialogResult.Yes)
+                {
+                    SaveFile();
+                }
+                return result == DialogResult.No || !m_sprite_data.m_data_changed;
+            }
+            return true;
+        }
+
         private void newSpriteToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (!SaveChangesFirst())
+                return;
             NewFile new_file = new NewFile();
             new_file.ShowDialog(this);
             if (new_file.m_filename_valid && new_file.m_filename.Length > 0)
@@ -153,6 +175,8 @@ namespace Sprite
 
         private void openSpriteToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (!SaveChangesFirst())
+                return;
             SpriteToolsShared.FileDialog open_dialog = new SpriteToolsShared.FileDialog("Sprites","Sprites","sprite",null,null);
             open_dialog.ShowDialog();
             this.Focus();
@@ -170,6 +194,8 @@ namespace Sprite
         }
         private void newTileSheetToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (!SaveChangesFirst())
+                return;
             NewFile new_file = new NewFile();
             new_file.ShowDialog(this);
             if (new_file.m_filename_valid && new_file.m_filename.Length > 0)
@@ -203,6 +229,8 @@ namespace Sprite
 
         private void openTileSheetToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (!SaveChangesFirst())
+                return;
             SpriteToolsShared.FileDialog open_dialog = new SpriteToolsShared.FileDialog("Tile Sheets", "TileSheets", "tilesheet", null, null);
             open_dialog.ShowDialog();
             this.Focus();
@@ -570,8 +598,8 @@ namespace Sprite
 
         private void changeProperties_Click(object sender, EventArgs e)
         {
-            // grab selected texture
-            if (m_slected_texture < m_sprite_data.SpriteSave.Textures.Count)
+            // grab selected texture; an image that failed to load cannot be cut again
+            if (m_slected_texture < m_sprite_data.SpriteSave.Textures.Count && m_sprite_data.Bitmaps[m_slected_texture] != null)
             {
                 SpriteTextureFile texture_file = m_sprite_data.SpriteSave.Textures[m_slected_texture];
                 Bitmap bmp = m_sprite_data.Bitmaps[m_slected_texture];
@@ -623,8 +651,9 @@ namespace Sprite
             // the texture itself is gone.
             RemoveFramesForTexture(texture_file);
             // The bitmap is disposed only after its frames are removed, because those frames
-            // reference it.
-            bmp.Dispose();
+            // reference it. An image that failed to load has none.
+            if (bmp != null)
+                bmp.Dispose();
 
             textureList.TextureRemoved();
 
@@ -680,7 +709,8 @@ namespace Sprite
             importFrameViewControl.TileWidth = texture_file_info.TileWidth;
             importFrameViewControl.TileHeight = texture_file_info.TileHeight;
 
-            imageDimensions.Text = "Image Dimensions: " + bmp.Width + " x " + bmp.Height;
+            // An image that failed to load has a null entry and shows no dimensions.
+            imageDimensions.Text = "Image Dimensions: " + (bmp == null ? "" : bmp.Width + " x " + bmp.Height);
             tileDimensions.Text = "Tile Dimensions: " + texture_file_info.TileWidth.ToString() + " x " + texture_file_info.TileHeight.ToString();
         }
 
@@ -816,7 +846,7 @@ namespace Sprite
             }
 
             // The first texture is selected whenever any exist. TextureSelected reads Bitmaps[0],
-            // which may be a null entry.
+            // which may be a null entry; it then shows no image.
             if (m_sprite_data.SpriteSave.Textures.Count > 0)
             {
                 TextureSelected(0);
