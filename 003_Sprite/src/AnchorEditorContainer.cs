@@ -53,6 +53,7 @@ namespace Sprite
                 m_sprite_data.SetDataChanged();
                 anchorList.Items.Add(anchor.Name);
             }
+            nf.Dispose();
 
             // This runs even when the dialog was cancelled. It selects the first row whenever
             // exactly one anchor exists, so a first anchor is selected at once.

@@ -41,6 +41,7 @@ namespace Sprite {
         private void AnimEditorFrameElementControl_Dispose(object sender, EventArgs e) {
             MouseMonitor.RemoveCallback(AnimEditorFrameElementControl_MouseHandler);
             m_mouseover_brush.Dispose();
+            m_border_pen.Dispose();
         }
 
         /// <summary>
@@ -68,6 +69,7 @@ namespace Sprite {
         private void AnimEditorFrameElementControl_Click(object sender, EventArgs e) {
             FrameEditor fe = new FrameEditor(m_sprite_data, m_frame_data);
             fe.ShowDialog();
+            fe.Dispose();
         }
 
         private void frameDelayLabel_Click(object sender, EventArgs e) {
@@ -77,6 +79,7 @@ namespace Sprite {
         private void framePreview_Click(object sender, EventArgs e) {
             FrameEditor fe = new FrameEditor(m_sprite_data, m_frame_data);
             fe.ShowDialog();
+            fe.Dispose();
         }
 
         private void remove_Click(object sender, EventArgs e) {

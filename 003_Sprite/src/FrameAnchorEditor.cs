@@ -216,6 +216,10 @@ namespace Sprite
       {
         components.Dispose();
       }
+      if(disposing)
+      {
+        m_blink_timer.Dispose();
+      }
       base.Dispose( disposing );
     }
 

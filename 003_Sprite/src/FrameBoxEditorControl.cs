@@ -1636,7 +1636,7 @@ namespace Sprite
 
                 // The grid is rebuilt from the new list, and SaveOut copies it into this frame's
                 // metadata.
-                m_frame_box_list = prev_frame_box_list;
+                m_frame_box_list = box_list_copy;
 
                 m_frame_data_byte_array = new byte[
                     m_frame_data.FrameWidth + m_buffer_size * 2,

@@ -91,8 +91,15 @@ namespace Sprite
             m_draw_brush = new HatchBrush(HatchStyle.Percent70, Color.FromArgb(192, 0, 0, 0), Color.FromArgb(128, 0, 0, 0));
             m_box_brush = new HatchBrush(HatchStyle.Percent30, Color.FromArgb(192, 100, 200, 0), Color.FromArgb(128, 0, 0, 0));
             m_border_pen = new Pen(Color.FromArgb(128, 0, 0, 0), border_size);
-            m_select_pen = new Pen(new HatchBrush(HatchStyle.SmallCheckerBoard, Color.FromArgb(192, 200, 200, 200), Color.Black), 2);
-            m_edge_pen = new Pen(new HatchBrush(HatchStyle.Weave, Color.White, Color.Black), 4);
+            // A pen keeps its own copy of the brush it is made with, so these brushes go at once.
+            using (Brush select_pen_brush = new HatchBrush(HatchStyle.SmallCheckerBoard, Color.FromArgb(192, 200, 200, 200), Color.Black))
+            {
+                m_select_pen = new Pen(select_pen_brush, 2);
+            }
+            using (Brush edge_pen_brush = new HatchBrush(HatchStyle.Weave, Color.White, Color.Black))
+            {
+                m_edge_pen = new Pen(edge_pen_brush, 4);
+            }
             m_frame_border_pen = new Pen(Color.Black, 2);
 
             this.MouseWheel += FrameEditorBaseControl_MouseWheel;
@@ -329,6 +336,16 @@ namespace Sprite
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                m_select_brush.Dispose();
+                m_draw_brush.Dispose();
+                m_box_brush.Dispose();
+                m_border_pen.Dispose();
+                m_select_pen.Dispose();
+                m_edge_pen.Dispose();
+                m_frame_border_pen.Dispose();
             }
             base.Dispose(disposing);
         }

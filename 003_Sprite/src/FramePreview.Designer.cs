@@ -11,6 +11,10 @@ namespace Sprite {
 			{
 				components.Dispose();
 			}
+			if ( disposing )
+			{
+				m_box_brush.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 

@@ -439,6 +439,14 @@ namespace Sprite
       {
         components.Dispose();
       }
+      if(disposing)
+      {
+        m_border_pen.Dispose();
+        m_mouseover_brush.Dispose();
+        m_selected_brush.Dispose();
+        m_mouse_and_selected_brush.Dispose();
+        m_box_brush.Dispose();
+      }
       base.Dispose( disposing );
     }
 

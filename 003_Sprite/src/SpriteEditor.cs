@@ -251,6 +251,7 @@ namespace Sprite
             }
 
             bool success = false;
+            SpriteDataContainer old_sprite_data = m_sprite_data;
             try
             {
                 StreamReader sr = File.OpenText(m_file_path);
@@ -319,6 +320,16 @@ namespace Sprite
                 // unsaved-changes prompt, and SaveFile does nothing.
                 m_sprite_data = null;
                 m_file_path = "";
+            }
+
+            // The previous file's bitmaps are released only now, when the UI no longer shows them.
+            if (old_sprite_data != null && old_sprite_data != m_sprite_data)
+            {
+                foreach (Bitmap old_bmp in old_sprite_data.Bitmaps)
+                {
+                    if (old_bmp != null)
+                        old_bmp.Dispose();
+                }
             }
         }
 
@@ -566,6 +577,11 @@ namespace Sprite
                     changeProperties.Enabled = true;
                 }
             }
+            else
+            {
+                // A cancelled import keeps nothing, so the loaded image is released.
+                bmp.Dispose();
+            }
         }
 
         private void changeProperties_Click(object sender, EventArgs e)
@@ -700,6 +716,7 @@ namespace Sprite
                 {
                     FrameEditor editor = new FrameEditor(m_sprite_data, data);
                     editor.ShowDialog();
+                    editor.Dispose();
                     importFrameViewControl.Invalidate();
                 }
 

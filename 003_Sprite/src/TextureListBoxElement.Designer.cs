@@ -17,6 +17,10 @@ namespace Sprite
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                m_selected_brush.Dispose();
+            }
             base.Dispose(disposing);
         }
 
