@@ -173,4 +173,18 @@ public class GameTests
         Assert.NotEmpty(Collision.StaticCollision);
         Collision.DrawCollision(GameRun.Platform);
     }
+
+    [Fact]
+    public void CompositeTakesTheTargetJustDrawnWhateverShaderIsCurrent()
+    {
+        GameRun.Start("Maps\\Level1.map");
+        GameRun.Frames(1);
+        GameRun.Platform.SetShader(Shader.DefaultAlpha);
+
+        // Each composite reads the target just drawn and draws on into the other one.
+        GameRun.Platform.DrawComposite();
+        Assert.Same(GameRun.Platform.Backbuffer[0], GameRun.Platform.CompositeShader.Parameters["CompositeTexture"].GetValueTexture2D());
+        GameRun.Platform.DrawComposite();
+        Assert.Same(GameRun.Platform.Backbuffer[1], GameRun.Platform.CompositeShader.Parameters["CompositeTexture"].GetValueTexture2D());
+    }
 }

@@ -389,4 +389,18 @@ public class SpriteEditorTests : IDisposable
         Assert.Equal("Run", Find<TextBox>(rows, "animName").Text);
         Assert.Equal(new[] { Hash("Images\\hero.png", 1, 0), Hash("Images\\hero.png", 0, 0) }, anim.Frames.Select(f => f.FrameHash));
     }
+
+    [Fact]
+    public void FrameSelectorWithoutADescriptionFileReloadsOnAnImageChange()
+    {
+        NewSpriteWithImage("Images\\hero.png", 16);
+        Click(() => m_editor, "addNewAnimation", form =>
+        {
+            // The selector's sprite has no description file; its image watcher reports a write.
+            SpriteToolsShared.TileSelectorBase selector = Find<SpriteToolsShared.TileSelectorBase>(form, "animFrameSelectorControl");
+            selector.AssetFileChanged(null, new FileSystemEventArgs(WatcherChangeTypes.Changed, Path.Combine(m_folder, "Images"), "hero.png"));
+            SelectTiles(new Point(23, 5))(form);
+        });
+        Assert.Equal(new[] { Hash("Images\\hero.png", 1, 0) }, Data().SpriteSave.Anims.Single().Frames.Select(f => f.FrameHash));
+    }
 }

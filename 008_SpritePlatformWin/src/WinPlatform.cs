@@ -156,7 +156,7 @@ namespace SpritePlatformWin
 		public void DrawComposite()
 		{
 			GraphicsDevice.SetVertexBuffer( CompositeVertexBuffer );
-			CurrentShader.Parameters["CompositeTexture"].SetValue( Backbuffer[CurBackbuffer] );
+			CompositeShader.Parameters["CompositeTexture"].SetValue( Backbuffer[CurBackbuffer] );
 			CompositeShader.Techniques[0].Passes[CurrentShaderPass].Apply();
 
 			// Ping-pongs between the two targets. The composite reads the target just drawn, and
@@ -191,7 +191,13 @@ namespace SpritePlatformWin
 			// The decoder's 32-bit output is read as one uint per pixel with bytes in B,G,R,A
 			// order, so its row stride is PixelWidth * 4.
 			PngBitmapDecoder decoder = new PngBitmapDecoder( file, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default );
-			BitmapFrame bmp = decoder.Frames[0];
+			BitmapSource bmp = decoder.Frames[0];
+			// Palettized, grayscale, 16 bits per channel and other formats keep their own layout,
+			// so they are converted to 32-bit B,G,R,A first.
+			if( bmp.Format != System.Windows.Media.PixelFormats.Bgra32 && bmp.Format != System.Windows.Media.PixelFormats.Bgr24 )
+			{
+				bmp = new FormatConvertedBitmap( bmp, System.Windows.Media.PixelFormats.Bgra32, null, 0 );
+			}
 			if( bmp.Format.BitsPerPixel == 32 )
 			{
 				int pixel_count = bmp.PixelWidth * bmp.PixelHeight;
@@ -218,8 +224,8 @@ namespace SpritePlatformWin
 			}
 			else
 			{
-				// Every format that is not 32 bits per pixel is read as tightly packed 3-byte
-				// pixels with a stride of PixelWidth * 3.
+				// The 24-bit B,G,R format is read as tightly packed 3-byte pixels with a stride of
+				// PixelWidth * 3.
 				int pixel_count = bmp.PixelWidth * bmp.PixelHeight;
 				byte [] pixel_data = new byte[bmp.PixelWidth * bmp.PixelHeight * 3];
 				bmp.CopyPixels( pixel_data, bmp.PixelWidth * 3, 0 );
@@ -677,10 +683,10 @@ namespace SpritePlatformWin
 
 		public override void SetSongVolume( float volume )
 		{
-			// Until a song has started, the volume passed in is not stored.
+			// Until a song has started, the volume is only stored; PlaySong applies it.
+			SongVolume = volume;
 			if( SongHash != 0 )
 			{
-				SongVolume = volume;
 				MediaPlayer.Volume = SoundManager.GetLevel( SongHash ) * SongVolume;
 			}
 		}

@@ -254,11 +254,11 @@ namespace SpriteToolsShared
                     {
                         if ( IsTileSelected(ref tileState) )
                         {
-                            e.Graphics.FillRectangle(m_mouseover_brush, rect);
+                            e.Graphics.FillRectangle(m_mouse_and_selected_brush, rect);
                         }
                         else
                         {
-                            e.Graphics.FillRectangle(m_mouse_and_selected_brush, rect);
+                            e.Graphics.FillRectangle(m_mouseover_brush, rect);
                         }
                     }
 
@@ -424,12 +424,30 @@ namespace SpriteToolsShared
         {
             // FileSystemWatcher raises Changed on a worker thread, so the reload is marshalled to
             // the UI thread. Any change, including a texture change, rereads the sprite
-            // description and reuses the last load options.
+            // description (or reuses the loaded data when there is no description file) and
+            // reuses the last load options. A file that fails to read or parse, such as one still
+            // being written, is shown and the last load stays.
             this.Invoke((MethodInvoker) delegate()
                         {
-                            string file = File.ReadAllText(m_last_file_name);
-                            SpriteData sprite_data = LitJson.JsonMapper.ToObject<SpriteData>(file);
-                            LoadBitmaps(sprite_data, m_last_load_rotations, m_last_load_anims, m_last_file_name);
+                            try
+                            {
+                                SpriteData sprite_data = m_sprite_data;
+                                if ( m_last_file_name != null )
+                                {
+                                    string file = File.ReadAllText(m_last_file_name);
+                                    sprite_data = LitJson.JsonMapper.ToObject<SpriteData>(file);
+                                }
+                                // A file just emptied for writing reads as no data; the write
+                                // that follows raises another change.
+                                if ( sprite_data != null )
+                                {
+                                    LoadBitmaps(sprite_data, m_last_load_rotations, m_last_load_anims, m_last_file_name);
+                                }
+                            }
+                            catch ( Exception exc )
+                            {
+                                MessageBox.Show( exc.ToString() );
+                            }
                         });
         }
 
@@ -439,8 +457,8 @@ namespace SpriteToolsShared
         //-----------------------------------------------------------------------------
         public void LoadBitmaps(SpriteData sprite_data, bool load_rotations, bool load_anims, string sprite_data_path)
         {
-            // Old bitmaps are disposed and watchers unhooked before the lists are cleared. Frames
-            // still referencing them are cleared below.
+            // Old bitmaps and watchers are disposed before the lists are cleared. Frames still
+            // referencing them are cleared below.
             foreach (Bitmap bmp in m_bitmaps)
             {
                 if (bmp != null)
@@ -451,6 +469,7 @@ namespace SpriteToolsShared
             foreach (FileSystemWatcher watcher in m_watchers)
             {
                 watcher.Changed -= this.AssetFileChanged;
+                watcher.Dispose();
             }
             m_watchers.Clear();
 
