@@ -82,7 +82,8 @@ namespace SpriteEngine
         /// </summary>
         public static int LoadAsset(Platform platform, string path)
         {
-            string path_lower = path;
+            // Extensions are matched in lower case; the asset keeps the path as given.
+            string path_lower = path.ToLower();
             // The id is a hash of the path and is how repeat loads find the existing asset, so two
             // paths that hash equally share one asset.
             int asset_id = Sprite.SpriteHash.FileNameHash(path);
@@ -101,7 +102,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     TextureAsset asset = new TextureAsset();
@@ -128,7 +129,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     SpriteAsset asset = new SpriteAsset();
@@ -152,7 +153,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     EntityAsset asset = new EntityAsset();
@@ -176,7 +177,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     TileSheetAsset asset = new TileSheetAsset();
@@ -200,7 +201,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     MapAsset asset = new MapAsset();
@@ -224,7 +225,7 @@ namespace SpriteEngine
                 else
                 {
                     AssetLoadData data = new AssetLoadData();
-                    data.AssetPath = path_lower;
+                    data.AssetPath = path;
                     data.AssetId = asset_id;
 
                     SoundAsset asset = new SoundAsset();
@@ -257,7 +258,7 @@ namespace SpriteEngine
                         if (path_lower.IndexOf(m_custom_assets[i].Extension) != -1)
                         {
                             AssetLoadData data = new AssetLoadData();
-                            data.AssetPath = path_lower;
+                            data.AssetPath = path;
                             data.AssetId = asset_id;
 
                             // The registered type must derive from GameplayTextAsset and have a

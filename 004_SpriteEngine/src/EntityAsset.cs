@@ -193,9 +193,22 @@ namespace SpriteEngine
         {
             base.Destroy(platform);
 
-            // Releases the sprite reference taken during FinalizeLoad; the sounds and entities it
-            // loaded are not released here.
+            // An asset that failed loading or was never finalized took no references.
+            if (!SuccessfullyLoaded)
+                return;
+
+            // Releases the sprite and sound references taken during FinalizeLoad; the entities it
+            // loaded are not released here, as this runs while the entity list is compacted.
             AssetManager.SpriteAssets[m_sprite_index].DecRef();
+
+            if (m_asset_lookup != null)
+            {
+                for (int i = 0; i < m_asset_lookup.Length; ++i)
+                {
+                    if (m_props.Events[i].Type == EntityEventType.PlaySound && m_asset_lookup[i] != -1)
+                        AssetManager.SoundAssets[m_asset_lookup[i]].DecRef();
+                }
+            }
         }
 
         public override int GetAssetIndex()

@@ -143,7 +143,10 @@ namespace SpriteEngine
             new_state.XPos = x;
             new_state.YPos = y;
 
-            // LayerOrder, FlipX and GUID are not copied to the new state here.
+            new_state.LayerOrder = state.LayerOrder;
+            new_state.FlipX = state.FlipX;
+            new_state.GUID = state.GUID;
+
             Entities.Set(new_state, entity_index);
         }
 
@@ -200,7 +203,7 @@ namespace SpriteEngine
                 if (update_method != null)
                 {
                     // CreateDelegate throws if a signature does not match, and the catch then
-                    // drops the whole updater without registering it.
+                    // drops the whole updater without registering it and writes why to the console.
                     info.Updater = System.Delegate.CreateDelegate(typeof(EntityUpdater), update_method) as EntityUpdater;
                 }
 
@@ -243,6 +246,7 @@ namespace SpriteEngine
             catch (Exception e)
             {
                 string err = e.ToString();
+                Console.WriteLine("Updater " + info.UpdaterName + " not registered: " + err);
             }
         }
 
@@ -328,7 +332,10 @@ namespace SpriteEngine
 
                 EntityProperties entity_properties = AssetManager.EntityAssets[entity_asset_index].Props;
 
-                EntityUpdaters[state.UpdaterIndex].Updater(state, entity_properties, platform);
+                if (EntityUpdaters[state.UpdaterIndex].Updater != null)
+                {
+                    EntityUpdaters[state.UpdaterIndex].Updater(state, entity_properties, platform);
+                }
             }
         }
 

@@ -160,21 +160,21 @@ namespace SpriteEngine
 
         /// <summary>
         /// Mirrors an inclusive box inside the frame; for example with frame_width 32, x range 2-5
-        /// becomes 26-31.
+        /// becomes 26-29.
         /// </summary>
         public static void FlipBox(ref TestBox box, int frame_width, int frame_height, bool flip_x, bool flip_y)
         {
             if (flip_x)
             {
                 int new_x = frame_width - (box.EndX + 1);
-                box.EndX = frame_width - (box.StartX - 1);
+                box.EndX = frame_width - (box.StartX + 1);
                 box.StartX = new_x;
             }
 
             if (flip_y)
             {
                 int new_y = frame_height - (box.EndY + 1);
-                box.EndY = frame_height - (box.StartY - 1);
+                box.EndY = frame_height - (box.StartY + 1);
                 box.StartY = new_y;
             }
         }

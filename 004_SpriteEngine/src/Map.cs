@@ -372,16 +372,18 @@ namespace SpriteEngine
                     float u_br = right_u;
                     float v_br = bottom_v;
 
-                    // frame_width and frame_height are passed by ref and get swapped for 90-degree
-                    // tiles. The quad extents below therefore use the rotated size, and the next
-                    // tile in this loop starts from that swapped size.
-                    TileRotater.RotateTextureCoords(texture_tiles[i][j].FrameFlags, ref frame_width, ref frame_height, ref u_tl, ref v_tl, ref u_bl, ref v_bl, ref u_tr, ref v_tr, ref u_br, ref v_br);
+                    // The tile size is passed by ref and gets swapped for 90-degree tiles, so the
+                    // quad extents below use the rotated size. A copy is passed, so the next tile
+                    // in this loop starts from the texture's own frame size.
+                    int tile_width = frame_width;
+                    int tile_height = frame_height;
+                    TileRotater.RotateTextureCoords(texture_tiles[i][j].FrameFlags, ref tile_width, ref tile_height, ref u_tl, ref v_tl, ref u_bl, ref v_bl, ref u_tr, ref v_tr, ref u_br, ref v_br);
 
                     // Build the first triangle
                     float tile_start_x = texture_tiles[i][j].X;
                     float tile_start_y = texture_tiles[i][j].Y;
-                    float tile_end_x = texture_tiles[i][j].X + frame_width;
-                    float tile_end_y = texture_tiles[i][j].Y + frame_height;
+                    float tile_end_x = texture_tiles[i][j].X + tile_width;
+                    float tile_end_y = texture_tiles[i][j].Y + tile_height;
 
                     // Positions and UVs share one index. Each step writes one x or y component
                     // into both arrays at once.

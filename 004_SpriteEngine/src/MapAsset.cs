@@ -75,7 +75,10 @@ namespace SpriteEngine
             int count = m_images.Count;
             for (int i = 0; i < count; ++i)
             {
-                m_images[i] = remap_array[m_images[i]];
+                if (m_images[i] != -1)
+                {
+                    m_images[i] = remap_array[m_images[i]];
+                }
             }
         }
 
@@ -84,7 +87,10 @@ namespace SpriteEngine
             int count = m_entities.Count;
             for (int i = 0; i < count; ++i)
             {
-                m_entities[i] = remap_array[m_entities[i]];
+                if (m_entities[i] != -1)
+                {
+                    m_entities[i] = remap_array[m_entities[i]];
+                }
             }
         }
 

@@ -42,11 +42,11 @@ namespace SpriteEngine
             else
             {
                 int hash = song_name.GetHashCode();
-                // Asking for the song already playing only resumes fading in and cancels any
-                // queued switch, so it never restarts.
+                // Asking for the song already playing only resumes fading in, also from a fade
+                // out, and cancels any queued switch, so it never restarts.
                 if (CurSong == hash)
                 {
-                    if (FadeVal < 1.0f)
+                    if (FadeVal < 1.0f || State == FadeState.FadeOut)
                     {
                         State = FadeState.FadeIn;
                     }

@@ -76,10 +76,10 @@ namespace SpriteEngine
 				if (box.Box.StartY > Bounds.EndY)
 					return;
 			}
-			int bucket_start_x = start_x / 1024;
-			int bucket_start_y = start_y / 1024;
-			// End uses the last pixel, kept inside the grid, so a box on the right or bottom edge
-			// stays in the last bucket of its row or column.
+			int bucket_start_x = System.Math.Max(start_x, 0) / 1024;
+			int bucket_start_y = System.Math.Max(start_y, 0) / 1024;
+			// Start and end are kept inside the grid, so a box crossing an edge stays in the first
+			// or last bucket of its row or column; the end uses the last pixel.
 			int bucket_end_x = System.Math.Min((start_x + box_width - 1) / 1024, WidthInBuckets - 1);
 			int bucket_end_y = System.Math.Min((start_y + box_height - 1) / 1024, HeightInBuckets - 1);
 			int	bucket_index = (bucket_start_x + bucket_start_y * WidthInBuckets) + 4; // 4 offset for edge buckets
@@ -132,8 +132,8 @@ namespace SpriteEngine
 				if (box.StartY > Bounds.EndY)
 					return false;
 			}
-			int bucket_start_x = start_x / 1024;
-			int bucket_start_y = start_y / 1024;
+			int bucket_start_x = System.Math.Max(start_x, 0) / 1024;
+			int bucket_start_y = System.Math.Max(start_y, 0) / 1024;
 			int bucket_end_x = System.Math.Min((start_x + box_width - 1) / 1024, WidthInBuckets - 1);
 			int bucket_end_y = System.Math.Min((start_y + box_height - 1) / 1024, HeightInBuckets - 1);
 			int bucket_index = (bucket_start_x + bucket_start_y * WidthInBuckets) + 4; // 4 offset for edge buckets

@@ -28,7 +28,8 @@ namespace SpriteEngine
 			int count = m_textures.Length;
 			for (int i = 0; i < count; ++i)
 			{
-				m_textures[i] = remap_array[m_textures[i]];
+				if (m_textures[i] != -1) // -1 is null texture
+					m_textures[i] = remap_array[m_textures[i]];
 			}
 		}
 
@@ -37,9 +38,9 @@ namespace SpriteEngine
 			if (m_anim_index_lookup != null)
 			{
 				int value = -1;
-				m_anim_index_lookup.TryGetValue(anim_name.GetHashCode(), out value);
-				// TryGetValue sets value to 0 on a miss, so an unknown name returns the first
-				// animation, not null; the same applies in GetAnimIndex.
+				// An unknown name returns null, as GetAnimIndex returns -1.
+				if (!m_anim_index_lookup.TryGetValue(anim_name.GetHashCode(), out value))
+					value = -1;
 				return value == -1 ? null : m_anim_frames[value];
 			}
 			return null;
@@ -50,7 +51,8 @@ namespace SpriteEngine
 			if (m_anim_index_lookup != null)
 			{
 				int value = -1;
-				m_anim_index_lookup.TryGetValue(anim_name.GetHashCode(), out value);
+				if (!m_anim_index_lookup.TryGetValue(anim_name.GetHashCode(), out value))
+					value = -1;
 				return value;
 			}
 			return -1;
@@ -203,8 +205,10 @@ namespace SpriteEngine
 			// Open file and check that we can read from it
 			try
 			{ 
-				StreamReader reader = platform.OpenText(asset_path);
-				m_sprite_data = JsonMapper.ToObject<SpriteData>(reader);
+				using (StreamReader reader = platform.OpenText(asset_path))
+				{
+					m_sprite_data = JsonMapper.ToObject<SpriteData>(reader);
+				}
 				if (m_sprite_data != null)
 				{
 					m_move_box.StartX = m_sprite_data.MoveBox.StartX;
@@ -217,7 +221,6 @@ namespace SpriteEngine
 				{
 					m_asset_state = AssetState.kLoadingFailed;
 				}
-				reader.Close();
 			}
 			catch (Exception)
 			{
@@ -266,9 +269,13 @@ namespace SpriteEngine
 				// add dependency to textures
 				int global_texture_index = AssetLoader.LoadAsset(platform, texture.TextureFile);
 				m_textures[texture_index] = global_texture_index;
-				// Removing first keeps a reload from registering the same callback twice.
-				AssetManager.TextureAssets[global_texture_index].RemoveAssetLoadCallback(TextureLoadCallback, texture_index);
-				AssetManager.TextureAssets[global_texture_index].AddAssetLoadCallback(TextureLoadCallback, platform, texture_index);
+				// Removing first keeps a reload from registering the same callback twice. A null
+				// texture (-1) has no asset to wait for.
+				if (global_texture_index != -1)
+				{
+					AssetManager.TextureAssets[global_texture_index].RemoveAssetLoadCallback(TextureLoadCallback, texture_index);
+					AssetManager.TextureAssets[global_texture_index].AddAssetLoadCallback(TextureLoadCallback, platform, texture_index);
+				}
 				
 				int hashed_name = SpriteHash.FileNameHash(texture.TextureFile);
 				index_lookup.Add(hashed_name, global_texture_index);
@@ -279,15 +286,21 @@ namespace SpriteEngine
 		public override void Destroy(Platform platform)
 		{
 			base.Destroy(platform);
+			// A sprite that failed loading or was never finalized holds no textures.
+			if (m_textures == null)
+				return;
 			// release references to textures
 			foreach (int texture in m_textures)
 			{
-				AssetManager.TextureAssets[texture].DecRef();
+				if (texture != -1) // -1 is null texture
+					AssetManager.TextureAssets[texture].DecRef();
 			}
 			// free vertex buffers
 			foreach (object buffer in m_vertex_buffers)
 			{
-				platform.DestroyVertexBuffer(buffer);
+				// A null texture, or one not loaded, built no buffer.
+				if (buffer != null)
+					platform.DestroyVertexBuffer(buffer);
 			}
 		}
 

@@ -150,6 +150,11 @@ namespace SpriteEngine
         public override void Destroy(Platform platform)
         {
             base.Destroy(platform);
+            // A sheet that failed loading or was never finalized holds no textures.
+            if (m_textures == null)
+            {
+                return;
+            }
             // Each texture gets one DecRef, balancing the reference taken when FinalizeLoad loaded
             // it.
             foreach(int texture_asset_id in m_textures)
