@@ -43,7 +43,6 @@ public class MapEditorTests
         }
         // File New.
         s_builder.Reset();
-        s_builder.EffectLayers.Clear();
         s_builder.SetInvalidLayer();
         return s_builder;
     }
@@ -75,7 +74,6 @@ public class MapEditorTests
         string file = Path.GetTempFileName();
         builder.Save(file);
         string err;
-        builder.EffectLayers.Clear();
         Assert.True(builder.Load(file, out err), err);
         Load();
         return JsonMapper.ToObject<MapData>(File.ReadAllText(file));
@@ -110,10 +108,13 @@ public class MapEditorTests
 
         // Newer layers draw later; the hero, at order 0, after both.
         Assert.Equal(new[] { "Ground", "Ground", "Top", "Hero Layer" }, builder.GetOrderedLayers().Select(l => l.LayerName));
-        builder.SetTileLayer(0);
+        // Removing a layer before the current one keeps the same layer current.
+        builder.SetTileLayer(1);
+        builder.DestroyTileLayer(0);
+        Assert.Equal("Top", builder.SelectedTileLayer.LayerName);
+        Assert.Equal("Top", builder.TileLayers.Single().LayerName);
         builder.DestroyTileLayer(0);
         Assert.Null(builder.SelectedTileLayer);
-        Assert.Equal("Top", builder.TileLayers.Single().LayerName);
     }
 
     [Fact]
@@ -195,6 +196,13 @@ public class MapEditorTests
         builder.CreateEntityLayer("Empty");
         builder.SetEntityLayer(1);
         builder.Draw(320, 240, 0, 0);
+
+        // A map with fewer entity layers than the current index is opened; the mouse then moves.
+        string err;
+        Assert.True(builder.Load(Path.Combine("Maps", "Level1.map"), out err), err);
+        Load();
+        builder.SetMousePos(10, 10);
+        Assert.Null(builder.SelectedEntityLayer);
     }
 
     [Fact]
@@ -290,6 +298,12 @@ public class MapEditorTests
         builder.LeftMouseUp();
         builder.Delete();
         Assert.Equal(new[] { 0, 32 }, builder.TileLayers[0].Tiles.Select(t => t.X));
+
+        // Pasted into a layer that holds no tile of the sheet, the tiles are saved.
+        builder.CreateTileLayer("Other");
+        builder.SetTileLayer(1);
+        builder.Paste();
+        Assert.Equal(2, SaveAndOpen(builder).TileLayers[1].TileSheets.Single().Tiles.Count);
     }
 
     [Fact]
@@ -303,6 +317,11 @@ public class MapEditorTests
         s_control.Magnification = 4;
         s_control.RestoreViewCenter();
         Assert.Equal((100 + s_control.Width) / 2, (s_control.CameraX + s_control.Width) / 4);
+
+        // Each scroll bar pages by the map control's extent along it.
+        s_view.ClientSize = new System.Drawing.Size(700, 300);
+        Assert.Equal(s_control.Height, s_view.Controls.OfType<VScrollBar>().Single().LargeChange);
+        Assert.Equal(s_control.Width, s_view.Controls.OfType<HScrollBar>().Single().LargeChange);
 
         OverlayType overlay = s_control.Overlay;
         typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s_control, new object[] { new KeyEventArgs(Keys.F2) });

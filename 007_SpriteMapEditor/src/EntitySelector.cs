@@ -21,8 +21,8 @@ namespace SpriteMapEditor
 			{
 				// The frame is drawn at twice its size from the top left corner of the control.
 				Rectangle r = new Rectangle(0, 0, m_tile_width * 2, m_tile_height * 2);
-				// HighSpeed keeps the enlarged preview quick to redraw.
-				e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighSpeed;
+				// Nearest neighbour keeps the enlarged preview sharp and quick to redraw.
+				e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
 				e.Graphics.DrawImage(m_bitmap, r, 0, 0, m_tile_width, m_tile_height, GraphicsUnit.Pixel);
 			}
 		}
@@ -34,6 +34,7 @@ namespace SpriteMapEditor
 			{
 				m_bitmap.Dispose();
 				m_bitmap = null;
+				Invalidate();
 			}
 
 			try

@@ -84,9 +84,9 @@ namespace SpriteMapEditor
 
         /// <summary>
         /// Releases every asset reference and vertex buffer the builder holds, then starts again
-        /// with empty collections. Effect layers, m_map_properties, m_new_layer_order and the
-        /// clipboard are left unchanged. Load calls this only after the file has parsed, so a file
-        /// that fails to parse leaves the current map in place.
+        /// with empty collections. m_map_properties, m_new_layer_order and the clipboard are left
+        /// unchanged. Load calls this only after the file has parsed, so a file that fails to
+        /// parse leaves the current map in place.
         /// </summary>
         public void Reset()
         {
@@ -142,6 +142,7 @@ namespace SpriteMapEditor
             m_image_layer_info = new List<MapBuilderImageLayerInfo>();
 
             m_entity_layers = new List<MapBuilderEntityLayer>();
+            m_effect_layers = new List<MapBuilderEffectLayer>();
 
             m_cur_tile_layer = -1;
             // m_cur_tile_sheet is a reference that is reused, not replaced. It is released here
@@ -153,7 +154,10 @@ namespace SpriteMapEditor
             m_cur_image_layer = -1;
             m_cur_image_layer_info_index = -1;
 
+            m_cur_entity_layer = -1;
             m_cur_entity_load_index = -1;
+
+            m_cur_effect_layer = -1;
 
             m_loading_tile_sheets = new List<MapBuilderTileSheetLoadData>();
             m_loading_tile_textures = new List<MapBuilderTileSheetTextureLoadData>();
@@ -887,10 +891,19 @@ namespace SpriteMapEditor
                     ClipboardTile clipboard_tile = m_clipboard_tiles[ii];
 
                     MapBuilderTile tile = new MapBuilderTile();
-                    // The tile's sheet is loaded so its lookups exist. The source sheet reference
-                    // is not added to the layer's TileSheets, so CreateMapData writes the pasted
-                    // tile only if that layer already holds a reference to the same sheet.
+                    // The tile's sheet is loaded so its lookups exist, and the layer is given a
+                    // reference to it once, as CreateTile does, so CreateMapData writes the tile.
                     LoadTileSheetTiles(clipboard_tile.TileSheetAsset);
+                    AssetGameplayReference<TileSheetAsset> tile_sheet_ref = new AssetGameplayReference<TileSheetAsset>();
+                    tile_sheet_ref.CreateReference(m_platform, clipboard_tile.TileSheetAsset);
+                    if (m_tile_layers[m_cur_tile_layer].TileSheets.IndexOf(tile_sheet_ref) == -1)
+                    {
+                        m_tile_layers[m_cur_tile_layer].TileSheets.Add(tile_sheet_ref);
+                    }
+                    else
+                    {
+                        tile_sheet_ref.DestroyReference();
+                    }
                     tile.TileSheetAssetId = SpriteHash.FileNameHash(clipboard_tile.TileSheetAsset);
                     tile.X = clipboard_tile.X + ClipboardRelativeX;
                     tile.Y = clipboard_tile.Y + ClipboardRelativeY;
@@ -1597,8 +1610,8 @@ namespace SpriteMapEditor
         }
 
         /// <summary>
-        /// Removing a layer moves later layers down by one index. Only removing the current layer
-        /// clears the current-layer state.
+        /// Removing a layer moves later layers down by one index, the current one with them. Only
+        /// removing the current layer clears the current-layer state.
         /// </summary>
         public void DestroyTileLayer(int layer_index)
         {
@@ -1606,6 +1619,10 @@ namespace SpriteMapEditor
             if(layer_index == m_cur_tile_layer)
             {
                 SetInvalidLayer();
+            }
+            else if (layer_index < m_cur_tile_layer)
+            {
+                m_cur_tile_layer--;
             }
         }
 
@@ -2129,8 +2146,9 @@ namespace SpriteMapEditor
 
         /// <summary>
         /// Fills in overrides for every entity that uses this asset. The stored JSON is read over
-        /// the asset's defaults. If that fails or there is no JSON, defaults are used, shifted by
-        /// the paste offset for deferred pastes. Then it waits for the sprite to read sizes.
+        /// the asset's defaults. If that fails or there is no JSON, defaults are used. Either is
+        /// shifted by the paste offset for deferred pastes. Then it waits for the sprite to read
+        /// sizes.
         /// </summary>
         private void EntityLoadCallback(Asset asset, int asset_index, Platform platform, int index)
         {
@@ -2151,6 +2169,12 @@ namespace SpriteMapEditor
                             MapBuilderEntity temp = entities[ii];
                             temp.EntityOverrides = EntityManager.GetDefaultOverridesForUpdater(entity_asset.Props, 0, 0);
                             JsonMapper.ReadValue(temp.EntityOverrides.GetType(), reader, false, temp.EntityOverrides);
+                            // A deferred paste is shifted here too, as in the fallback below.
+                            if (temp.SetRelativePos)
+                            {
+                                temp.EntityOverrides.X += ClipboardRelativeX - temp.RelX;
+                                temp.EntityOverrides.Y += ClipboardRelativeY - temp.RelY;
+                            }
                             temp.EntityOverrideString = null;
                             // The struct is copied, changed and written back, because list
                             // elements are returned by value.
@@ -2352,6 +2376,10 @@ namespace SpriteMapEditor
             {
                 SetInvalidLayer();
             }
+            else if (layer_index < m_cur_entity_layer)
+            {
+                m_cur_entity_layer--;
+            }
         }
 
         public void DrawEntityLayer(MapBuilderEntityLayer entity_layer)
@@ -2465,6 +2493,10 @@ namespace SpriteMapEditor
             {
                 SetInvalidLayer();
             }
+            else if (layer_index < m_cur_effect_layer)
+            {
+                m_cur_effect_layer--;
+            }
         }
 
         /// <summary>
@@ -2574,6 +2606,10 @@ namespace SpriteMapEditor
             {
                 SetInvalidLayer();
             }
+            else if (layer_index < m_cur_image_layer)
+            {
+                m_cur_image_layer--;
+            }
         }
 
         /// <summary>
@@ -2631,7 +2667,8 @@ namespace SpriteMapEditor
             }
             else
             {
-                m_platform.SetShader(Shader.Default);
+                m_platform.SetShader(Shader.DefaultAlpha);
+                m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
             }
 
             int offset_x = image_layer.OffsetX;
@@ -2665,14 +2702,10 @@ namespace SpriteMapEditor
 
         /// <summary>
         /// Draws one image at offset_x/offset_y, repeated across the view where RepeatX/RepeatY are
-        /// set. The shader colour is reset to opaque white first, so callers that want a
-        /// translucent preview set their colour through the outer overload.
+        /// set, with the shader and colour the caller set.
         /// </summary>
         public void DrawImageLayer(MapBuilderImageLayer image_layer, int res_width, int res_height, int camera_x, int camera_y, int offset_x, int offset_y, int info_index)
         {
-            m_platform.SetShader(Shader.DefaultAlpha);
-            m_platform.SetShaderColor(1.0f, 1.0f, 1.0f, 1.0f);
-
             if (info_index == -1)
             {
                 return;

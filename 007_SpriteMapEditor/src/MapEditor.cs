@@ -396,21 +396,13 @@ namespace SpriteMapEditor
             propertyGrid.Refresh();
         }
 
-        /// <summary>
-        /// Reset keeps the effect layers, so they are cleared here.
-        /// </summary>
         void NewMap()
         {
             m_map_builder.Reset();
-            m_map_builder.EffectLayers.Clear();
             m_file_name = null;
             ClearSelection();
         }
 
-        /// <summary>
-        /// Load appends the file's effect layers, so the old ones are cleared first and put back
-        /// only when the file can't be read.
-        /// </summary>
         void OpenMap()
         {
             OpenFileDialog dialog = new OpenFileDialog();
@@ -419,12 +411,9 @@ namespace SpriteMapEditor
             if (dialog.ShowDialog(this) != DialogResult.OK)
                 return;
 
-            List<MapBuilderEffectLayer> effect_layers = new List<MapBuilderEffectLayer>(m_map_builder.EffectLayers);
-            m_map_builder.EffectLayers.Clear();
             string err;
             if (!m_map_builder.Load(dialog.FileName, out err))
             {
-                m_map_builder.EffectLayers.AddRange(effect_layers);
                 MessageBox.Show(err);
                 return;
             }

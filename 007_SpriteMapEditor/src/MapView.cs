@@ -62,14 +62,13 @@ namespace SpriteMapEditor
 			vScrollBar.Left = ClientRectangle.Width - vScrollBar.Width;
 			vScrollBar.Top = 0;
 			vScrollBar.Height = ClientRectangle.Height - hScrollBar.Height;
-			// The vertical bar's page size is taken from the client width, and the horizontal one
-			// below from the client height.
-			vScrollBar.LargeChange = ClientRectangle.Width - vScrollBar.Width;
+			// Each bar's page size is the map control's extent along that bar.
+			vScrollBar.LargeChange = ClientRectangle.Height - hScrollBar.Height;
 
 			hScrollBar.Top = ClientRectangle.Height - hScrollBar.Height;
 			hScrollBar.Left = 0;
 			hScrollBar.Width = ClientRectangle.Width - vScrollBar.Width;
-			hScrollBar.LargeChange = ClientRectangle.Height - hScrollBar.Height;
+			hScrollBar.LargeChange = ClientRectangle.Width - vScrollBar.Width;
 		}
 
 		// handle mouse wheel events by adjusting the vertical scrollbar

@@ -93,8 +93,10 @@ namespace SpriteMapEditor
             Magnification = 2;
 
             // A timer rather than Application.Idle repaints the view: on Mono, invalidating on
-            // every idle leaves the other windows unpainted.
-            Timer timer = new Timer();
+            // every idle leaves the other windows unpainted. The timer is one of the components
+            // disposed with the control, which stops it.
+            components = new System.ComponentModel.Container();
+            Timer timer = new Timer(components);
             timer.Interval = 16;
             timer.Tick += new EventHandler(delegate(object sender, EventArgs e) {
                 Invalidate();
