@@ -42,6 +42,14 @@ public class GameTests
         Assert.True(GameRun.Hero.XPos > x + 20);
         Assert.False(GameRun.Hero.FlipX);
 
+        // A cutscene that holds left walks the hero back left.
+        int right_x = GameRun.Hero.XPos;
+        CutsceneManager.CutsceneActive = CutsceneManager.HeroLeft = true;
+        GameRun.Frames(20);
+        CutsceneManager.CutsceneActive = CutsceneManager.HeroLeft = false;
+        Assert.True(GameRun.Hero.XPos < right_x - 20);
+        Assert.True(GameRun.Hero.FlipX);
+
         GameRun.Hold(ref Input.Jump, ref Input.JumpPressed, 5);
         Assert.True(GameRun.Hero.YPos < y - 10);
         GameRun.Frames(120);
@@ -85,6 +93,8 @@ public class GameTests
     public void MachinesTakeInsertedNumbersAndResetReturnsToTheCheckpoint()
     {
         GameRun.Start("Maps\\Level2.map");
+        // The 4 wanders and, pulled into the negative, would leave a third 3.
+        EntityManager.DestroyEntity(GameRun.Platform, GameRun.Find("Number4").EntityIndex);
         EntityState root = GameRun.Find("SquareRoot");
         GameRun.PickUp("Number9");
         GameRun.WalkTo(root.XPos + 20);

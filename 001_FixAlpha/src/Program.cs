@@ -9,7 +9,7 @@ namespace FixAlpha
         static void Main(string[] args)
         {
             // Process png files in "Images/" sub-folder.
-            string[] imageFilePaths = Directory.GetFiles("Images");
+            string[] imageFilePaths = Directory.GetFiles("Images", "*.png");
             foreach (string path in imageFilePaths)
             {
                 // Load png into memory stream. Decode and re-encode it back to the same place.

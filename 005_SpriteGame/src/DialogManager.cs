@@ -63,15 +63,16 @@ namespace SpriteGame
 
                 if ((text_widths[j] - offset_x > line_width) || cur_char == '/' )
                 {
-                    // With no break point in an overlong run, the line is cut at the current
-                    // character.
+                    // With no break point in an overlong run, the line is cut before the current
+                    // character, which starts the next line.
+                    Int32 next_line_start = last_mark + 1;
                     if (last_mark == -1)
-                        last_mark = j;
+                        last_mark = next_line_start = j;
 
                     string line = text.Substring(cur_line_start, last_mark - cur_line_start);
                     text_lines.Add(line);
-                    // The break character itself is dropped from both lines.
-                    cur_line_start = last_mark + 1;
+                    // A break character itself is dropped from both lines.
+                    cur_line_start = next_line_start;
                     offset_x = cur_line_start < text.Length ? text_widths[cur_line_start] : 0;
                     last_mark = -1;
                 }

@@ -148,8 +148,8 @@ namespace SpriteGame
 
             bool cutscene_controlled = CutsceneManager.IsHeroControlled();
 
-            bool input_right = cutscene_controlled ? CutsceneManager.HeroLeft : Input.Right;
-            bool input_left = cutscene_controlled ? CutsceneManager.HeroRight : Input.Left;
+            bool input_right = cutscene_controlled ? CutsceneManager.HeroRight : Input.Right;
+            bool input_left = cutscene_controlled ? CutsceneManager.HeroLeft : Input.Left;
             bool input_crouch = (!cutscene_controlled) && Input.Crouch;
             bool input_jump_press = (!cutscene_controlled) && Input.JumpPressed;
             bool input_jump = (!cutscene_controlled) && Input.Jump;

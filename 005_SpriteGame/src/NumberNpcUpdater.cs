@@ -39,7 +39,7 @@ namespace SpriteGame
             }
             else
             {
-                new_state.DirectionFacing = new Random().Next() % 2 == 0 ? -1 : 1;
+                new_state.DirectionFacing = Globals.Rand.Next() % 2 == 0 ? -1 : 1;
             }
 
             return new_state;
@@ -141,7 +141,7 @@ namespace SpriteGame
 						{
 							number_state.DirectionFacing *= -1;
 							number_state.FramesInOneDirection = 0;
-							number_state.DirectionSwitchFrame = new Random().Next( number_props.MinRange, number_props.MaxRange );
+							number_state.DirectionSwitchFrame = Globals.Rand.Next( number_props.MinRange, number_props.MaxRange );
 						}
 
 						// Hops only after both the idle time and the spawn delay have passed.

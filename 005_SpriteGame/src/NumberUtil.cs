@@ -58,7 +58,8 @@ namespace SpriteGame
             {
             }
 
-            NumberNpcState second_num = EntityManager.CreateEntity("Number" + second_val.ToString(), spawn_x + 7, spawn_y, layer_order, null, platform) as NumberNpcState;
+            // A second digit of 0 is the "Zero" entity; there is no "Number0".
+            NumberNpcState second_num = EntityManager.CreateEntity(second_val == 0 ? "Zero" : "Number" + second_val.ToString(), spawn_x + 7, spawn_y, layer_order, null, platform) as NumberNpcState;
 
             if (second_num != null)
             {

@@ -46,14 +46,14 @@ namespace SpriteGame
 
             Animation.FrameAdvance(entity_state, "Idle", true, true);
 
-            // Horizontal motion is also stopped on landing, so a dropped zero does not slide.
+            // Horizontal motion is also stopped on landing, so a dropped zero does not slide. The
+            // delay before the fade counts only frames on the ground.
             if (on_ground)
             {
                 state.XVelocity = 0;
                 state.YVelocity = 0;
+                state.DelayFrames += 1;
             }
-
-            state.DelayFrames += 1;
         }
 
         public static void Draw(EntityState state, EntityProperties props, Platform platform)

@@ -129,7 +129,9 @@ namespace SpriteGameWin
 			}
 			catch( Exception exception )
 			{
-				string e = exception.ToString();
+				// Nothing can run without this content, so the failure is reported and ends the game.
+				Console.WriteLine( exception.ToString() );
+				throw;
 			}
         }
 
@@ -251,7 +253,8 @@ namespace SpriteGameWin
 
 						if( player_state == null )
 						{
-							hero_reference.CreateReference( SpriteGame.GameMain.SpawnHero( platform ) );
+							player_state = SpriteGame.GameMain.SpawnHero( platform );
+							hero_reference.CreateReference( player_state );
 						}
 						else
 						{
@@ -284,13 +287,17 @@ namespace SpriteGameWin
 					Matrix screen_transform = Matrix.Identity;
 
 					// Centres the camera on the hero with a fixed offset, so the hero sits
-					// slightly off the exact screen centre.
-					camera_x = player_state.XPos - Resolution.ScreenResWidth / 2 + 10;
-					camera_y = player_state.YPos - Resolution.ScreenResHeight / 2 + 30;
+					// slightly off the exact screen centre; between maps, with no hero, the camera
+					// and listener stay where they were.
+					if( player_state != null )
+					{
+						camera_x = player_state.XPos - Resolution.ScreenResWidth / 2 + 10;
+						camera_y = player_state.YPos - Resolution.ScreenResHeight / 2 + 30;
 
-					// Sounds pan and fade by their distance from the hero.
-					SoundManager.ListenerX = player_state.XPos;
-					SoundManager.ListenerY = player_state.YPos;
+						// Sounds pan and fade by their distance from the hero.
+						SoundManager.ListenerX = player_state.XPos;
+						SoundManager.ListenerY = player_state.YPos;
+					}
 
                     // Scales pixels to clip space using the selected resolution; the negative Y
                     // scale flips screen coordinates so Y grows downward.
@@ -315,6 +322,7 @@ namespace SpriteGameWin
 			catch( Exception e )
 			{
 				string message = e.ToString();
+				Console.WriteLine( message );
 			}
 
             base.Update( gameTime );
