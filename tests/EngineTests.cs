@@ -99,15 +99,6 @@ public class EngineTests
         MusicManager.PlaySongNow(GameRun.Platform, "");
     }
 
-    static void LoadAll()
-    {
-        do
-        {
-            SpriteGame.GameMain.UpdateAssets(GameRun.Platform);
-            System.Threading.Thread.Sleep(1);
-        } while (!AssetLoader.AllAssetsLoaded);
-    }
-
     [Fact]
     public void MapTilesAndAssetsWithBlankOrMissingPartsLoadAndAreFreed()
     {
@@ -142,7 +133,7 @@ public class EngineTests
             AssetManager.TileSheetAssets[AssetLoader.LoadAsset(GameRun.Platform, dir + "Missing.tilesheet")],
             AssetManager.SpriteAssets[AssetLoader.LoadAsset(GameRun.Platform, dir + "Missing.sprite")],
             AssetManager.EntityAssets[AssetLoader.LoadAsset(GameRun.Platform, dir + "Missing.entity")] };
-        LoadAll();
+        GameRun.Load();
 
         // The mirrored tile flips within its own 32 pixel width, not the rotated tile's 16.
         MapManager.CreateMap("FakeMap", GameRun.Platform);
@@ -157,14 +148,14 @@ public class EngineTests
         int first_sprite_refs = first_sprite.RefCount, first_texture_refs = first_texture.RefCount;
         foreach (Asset asset in freed)
             asset.DecRef();
-        LoadAll();
+        GameRun.Load();
         Assert.Equal(first_sprite_refs, first_sprite.RefCount);
         Assert.Equal(first_texture_refs, first_texture.RefCount);
         Assert.Equal(-1, map.Images[0]);
 
         MapManager.DestroyAllMaps(GameRun.Platform);
         map.DecRef();
-        LoadAll();
+        GameRun.Load();
         Directory.Delete(dir, true);
     }
 }

@@ -54,7 +54,7 @@ static class GameRun
         Globals.DisableUI = CutsceneManager.CutsceneActive = Globals.DebugMove = false;
     }
 
-    static void Load()
+    public static void Load()
     {
         do
         {

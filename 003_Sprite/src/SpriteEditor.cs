@@ -58,22 +58,8 @@ namespace Sprite
         private void SpriteEditor_FormClosing(object sender, FormClosingEventArgs e)
         {
             // m_sprite_data is null after a failed load, so there is nothing to save and closing
-            // goes ahead without a prompt.
-            if (m_sprite_data != null && m_sprite_data.m_data_changed)
-            {
-                var result = MessageBox.Show("You have unsaved changes.  Do you want to save before closing?", "Srsly?", MessageBoxButtons.YesNoCancel);
-                if (result == DialogResult.Yes)
-                {
-                    // If the save fails, SaveFile shows a message and leaves the changed flag set,
-                    // so the form stays open.
-                    SaveFile();
-                    e.Cancel = m_sprite_data.m_data_changed;
-                }
-                if (result == DialogResult.Cancel)
-                {
-                    e.Cancel = true;
-                }
-            }
+            // goes ahead without a prompt. A cancel, or a save that fails, keeps the form open.
+            e.Cancel = !SaveChangesFirst("You have unsaved changes.  Do you want to save before closing?");
         }
 
         private void SpriteEditor_SizeChanged(object sender, EventArgs e)
@@ -116,14 +102,15 @@ namespace Sprite
         #region "-- File I/O --"
 
         /// <summary>
-        /// Asks, as closing does, whether to save unsaved changes before another file replaces
-        /// them. Returns false when the user cancels or the save fails.
+        /// Asks whether to save unsaved changes before closing or another file replaces them.
+        /// Returns false when the user cancels or the save fails, since SaveFile then shows a
+        /// message and leaves the changed flag set.
         /// </summary>
-        private bool SaveChangesFirst()
+        private bool SaveChangesFirst(string question = "You have unsaved changes.  Do you want to save first?")
         {
             if (m_sprite_data != null && m_sprite_data.m_data_changed)
             {
-                var result = MessageBox.Show("You have unsaved changes.  Do you want to save first?", "Srsly?", MessageBoxButtons.YesNoCancel);
+                var result = MessageBox.Show(question, "Srsly?", MessageBoxButtons.YesNoCancel);
                 if (result == DialogResult.Yes)
                 {
                     SaveFile();
